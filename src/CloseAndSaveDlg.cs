@@ -26,8 +26,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         private Siemens.Welrator.Hmi.Utah.Common.UI.Controls.Label labelText;
         private Siemens.Welrator.Hmi.Utah.Common.UI.Controls.Button buttonDiscard;
         /// <summary>
-        /// Stays false unless the OK button is clicked. Discard closes with DialogResult.Cancel and
-        /// leaves DoSave unchanged.
+        /// True after the OK button, false after "Discard All"; both close with DialogResult.OK.
         /// </summary>
         public bool DoSave;
         
@@ -147,6 +146,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             this.buttonDiscard.Size = new System.Drawing.Size(96, 24);
             this.buttonDiscard.TabIndex = 0;
             this.buttonDiscard.Text = "Discard All";
+            this.buttonDiscard.Click += new System.EventHandler(this.buttonNo_Click);
             // 
             // CloseAndSaveDlg
             // 

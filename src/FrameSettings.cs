@@ -437,7 +437,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             {
                 // The getter returns a copy, so changes to the result are lost unless it is
                 // assigned back through the setter.
-                return new NameValueCollection(_nameValueCollection);
+                return _nameValueCollection == null ? new NameValueCollection() : new NameValueCollection(_nameValueCollection);
             }
             set
             {

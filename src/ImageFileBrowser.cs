@@ -103,7 +103,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
                 if (_listView != null)
                 {
-                    _listView.ItemDrag -= new ItemDragEventHandler(OnListView_ItemDrag);
+                    _listView.ItemDrag -= new System.Windows.Forms.ItemDragEventHandler(OnListView_ItemDrag);
                     _listView.ItemActivate -= new EventHandler(OnListView_ItemActivate);
                     _listView.SelectedIndexChanged -= new EventHandler(OnListView_SelectedIndexChanged);
                     _listView.MouseUp -= new MouseEventHandler(OnListView_MouseUp);
@@ -1045,7 +1045,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             _listView.Name = "listViewImageFileBrowser";
             _listView.TabIndex = 0;
             _listView.View = System.Windows.Forms.View.LargeIcon;
-            _listView.ItemDrag += new ItemDragEventHandler(OnListView_ItemDrag);
+            _listView.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(OnListView_ItemDrag);
             _listView.ItemActivate += new EventHandler(OnListView_ItemActivate);
             _listView.SelectedIndexChanged += new EventHandler(OnListView_SelectedIndexChanged);
             _listView.MouseUp += new MouseEventHandler(OnListView_MouseUp);
@@ -1270,7 +1270,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             if (_pane != null)
             {
                 _pane.ActiveItem = null;
-                ListView.SelectedListViewItemCollection selected = _listView.SelectedItems;
+                System.Windows.Forms.ListView.SelectedListViewItemCollection selected = _listView.SelectedItems;
                 if (selected != null)
                 {
                     if (selected.Count > 0)

@@ -30,9 +30,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
     public sealed class LibraryPaneCtrl : PaneCtrl, IDisposable, IContentControlDragDrop
     {
         // Access to toolbar indices
-        private const int toolbarButtonIndexSave = 3;
-        private const int toolbarButtonIndexSaveAsVersion = 4;
-        private const int toolbarButtonIndexSaveAll = 5;
+        private const int toolbarButtonIndexSave = 4;
+        private const int toolbarButtonIndexSaveAsVersion = 5;
+        private const int toolbarButtonIndexSaveAll = 6;
 
         // The control for the library tree
         private LibraryTreeView treeSubCategories = new LibraryTreeView();

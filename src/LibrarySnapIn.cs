@@ -1014,7 +1014,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			UiSimplifier uiSimplifier = new UiSimplifier(this.Context);
 			if (uiSimplifier != null)
 			{
-				EditView = uiSimplifier.ActiveFrame;
+				EditView = uiSimplifier.ActiveView;
 			}
 
 			// Runs last, so item states and pane visibility reflect the view that was just chosen.
@@ -1213,7 +1213,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				{
 					// Without a context no snap-in host can be reached, so every grouped item that
 					// is still Unknown is disabled.
-					foreach (IToolboxItem item in itemChecklist.Values)
+					foreach (ArrayList items in itemChecklist.Values)
+					foreach (IToolboxItem item in items)
 					{
 						if (item.State == ToolboxItemState.Unknown)
 						{

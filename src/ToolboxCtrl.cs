@@ -614,7 +614,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
               if (key.Length > 0)
               {
                   _toolbarCommandPrefixes.Add(cmdPrefixString, key);
-                  paneContainerCtrl.CommandPrefix = cmdPrefixString;
+                  ((IContentControlBase)paneContainerCtrl).CommandPrefix = cmdPrefixString;
               }
 
               _PCM_paneContainers.Add(paneContainerCtrl);
