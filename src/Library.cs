@@ -364,6 +364,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             }
         }
 
+        /// <summary>
+        /// Stamps the file format into a written library file and creates its companion log file
+        /// "&lt;name&gt;_log.LDF" beside it.
+        /// </summary>
         private static void WriteVersion(string fileName, UtahVersion version)
         {
             string path = LocalPath(fileName);
@@ -371,6 +375,11 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             document.Load(path);
             document.DocumentElement.SetAttribute(VersionAttribute, version.ToString(true, true, true));
             document.Save(path);
+            string logFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), Path.GetFileNameWithoutExtension(path) + "_log.LDF");
+            if (!File.Exists(logFile))
+            {
+                File.WriteAllText(logFile, string.Empty);
+            }
         }
 
         internal static string LocalPath(string fileName)

@@ -104,18 +104,14 @@ namespace Siemens.Welrator.Hmi.Utah.Framework.Resources
             Visible = true;
         }
 
-        /// <summary>Removes the frame from the workbench; the view is left undisposed.</summary>
+        /// <summary>Removes the frame from the workbench and destroys it with its view.</summary>
         public void Release()
         {
             if (panel == null)
             {
                 return;
             }
-            if (view != null)
-            {
-                panel.Controls.Remove(view);
-                view = null;
-            }
+            view = null;
             if (workbench != null)
             {
                 workbench.RemoveFrame(panel);
