@@ -599,9 +599,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                     MethodInvoker mi = new MethodInvoker(linkNode.UpdateNode);
                     // UpdateNode is deferred with BeginInvoke so the node is not changed while the
                     // tree is still inside its BeforeSelect notification.
-                    BeginInvoke(mi, new object[] { null });
+                    BeginInvoke(mi, new object[0]);
 
-                    _listView.Clear();
+                    _listView.ClearIt();
                     // deselect all objects BEFORE new selection, 
                     // otherwise double-click won't refresh the decorator
                     SetSelection(null);
@@ -639,7 +639,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                         BeginInvoke(new MethodInvoker(baseNode.Collapse), new object[] { });
                         baseNode.InvalidateIt();
                     }
-                    _listView.Clear();
+                    _listView.ClearIt();
                     // deselect all objects BEFORE new selection, 
                     // otherwise double-click won't open the dialog
                     SetSelection(null);
@@ -657,11 +657,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         {
             TreeNode treeNode = e.Node;
             FolderLinkTreeNodeBase folderNode = e.Node as FolderLinkTreeNodeBase;
+            // store last selected node for refreshing the listview (null for a root)
+            _selectedTreeNode = folderNode;
             if (folderNode != null)
             {
-                // store last selected node for refreshing the listview
-                _selectedTreeNode = folderNode;
-
                 FolderLinkTreeNode linkNode = folderNode as FolderLinkTreeNode;
                 // special handling for foldernodes
                 if (linkNode != null)
@@ -1312,6 +1311,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             {
                 _folderLinkNodes.Remove(treeNode);
                 treeNode.RemoveNode();
+                // "Refresh list" must not reselect the removed node.
+                _selectedTreeNode = _treeView.SelectedNode as FolderLinkTreeNodeBase;
             }
         }
 

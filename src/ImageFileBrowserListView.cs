@@ -169,9 +169,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 }
             }
 
-            // any files?
+            // any files? An empty folder is watched at once, so images copied into it appear.
             if (extensionsFound.Count == 0)
             {
+                StartWatcher(_path);
                 return;
             }
 

@@ -32,10 +32,12 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
             TreeNode node = new TreeNode(_nodeTextSystemGraphics);
             node.ImageIndex = (int)ImageIndices.SYSTEM;
+            node.SelectedImageIndex = (int)ImageIndices.SYSTEM;
             this.Nodes.Add(node);
 
             node = new TreeNode(_nodeTextUserGraphics);
             node.ImageIndex = (int)ImageIndices.USER;
+            node.SelectedImageIndex = (int)ImageIndices.USER;
             this.Nodes.Add(node);
 
         }
@@ -115,7 +117,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 newName = node.Text;
             }
             // Do the renaming
-            node.RenameNode(newName);
+            if (node != null)
+                node.RenameNode(newName);
 
             base.OnAfterLabelEdit(e);
         }

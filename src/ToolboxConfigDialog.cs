@@ -115,7 +115,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				{
 					_blackListUse = (BlackListUse) int.Parse( blackListEntry );
 				}
-				catch ( System.InvalidCastException )
+				catch ( System.FormatException )
 				{
 				}
 			}
@@ -455,8 +455,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 						string ocxKey = key2.GetValue( null ) as string;
 						string progID = string.Empty;
 						string iconPath = string.Empty;
-						int resourceID = 0;
-						string version = string.Empty;
+						int resourceID = -1;
+						string version = "Unknown";
 						string libName = string.Empty;
 
 						Microsoft.Win32.RegistryKey key3 = cLSIDKey.OpenSubKey( key );
@@ -535,7 +535,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 								// The TypeLib value names a key under HKCR\TypeLib. The first
 								// subkey name found there is taken as the version, and that
 								// subkey's default value as the library name.
-								Microsoft.Win32.RegistryKey versionKey = rootKey.OpenSubKey( "\\TypeLib\\" + typeLib );
+								Microsoft.Win32.RegistryKey versionKey = rootKey.OpenSubKey( "TypeLib\\" + typeLib );
 								if ( versionKey != null )
 								{
 									string[] verArray = versionKey.GetSubKeyNames();

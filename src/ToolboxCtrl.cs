@@ -1351,7 +1351,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                     {
                         break;
                     }
-                    else if (!this.ToolboxService.ChangingCultureInProgress && paneContainerCtrl.Active == true)
+                    else if (!this.ToolboxService.ChangingCultureInProgress && paneContainerCtrl.Active == false)
                     {
                         //We refresh only the decollapsed pane
                         break;

@@ -608,7 +608,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                         continue;
                     }
                     element.SetAttribute("Pane", pane.name);
-                    WriteDescription(element, dataItem.DataDescription);
+                    if (dataItem.IsPredefined)
+                    {
+                        WriteDescription(element, dataItem.DataDescription);
+                    }
                     root.AppendChild(element);
                 }
             }
@@ -842,7 +845,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             {
                 copy.LargeImage = (Image)item.LargeImage.Clone();
             }
-            copy.DataDescription = ToolboxDataItem.CloneDataObject(item.DataDescription);
+            if (item.IsPredefined)
+            {
+                copy.DataDescription = ToolboxDataItem.CloneDataObject(item.DataDescription);
+            }
             return copy;
         }
 

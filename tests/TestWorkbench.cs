@@ -77,11 +77,34 @@ namespace Library.Tests
             Application.DoEvents();
         }
 
+        /// <summary>
+        /// Closes the window, answering every dialog that the exit or a failed test left open
+        /// ("Discard All" for the exit check, Cancel for others), so that no test hangs on a modal dialog.
+        /// </summary>
         public void Dispose()
         {
             if (!Workbench.IsDisposed)
             {
+                Timer closer = new Timer();
+                closer.Interval = 200;
+                closer.Tick += delegate
+                {
+                    foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+                    {
+                        if (form != Workbench && form.Modal)
+                        {
+                            CloseAndSaveDlg exitCheck = form as CloseAndSaveDlg;
+                            if (exitCheck != null)
+                            {
+                                exitCheck.DoSave = false;
+                            }
+                            form.DialogResult = exitCheck != null ? DialogResult.OK : DialogResult.Cancel;
+                        }
+                    }
+                };
+                closer.Start();
                 Workbench.Close();
+                closer.Dispose();
             }
             if (_ownsUserDirectory && Directory.Exists(UserDirectory))
             {

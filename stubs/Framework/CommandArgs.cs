@@ -6,6 +6,7 @@ namespace Siemens.Welrator.Hmi.Utah.Framework
     {
         private readonly string commandID;
         private readonly string targetSnapIn;
+        private readonly object parameter;
 
         public CommandArgs(string commandID, object parameter)
             : this(commandID, null, false, parameter)
@@ -16,6 +17,13 @@ namespace Siemens.Welrator.Hmi.Utah.Framework
         {
             this.commandID = commandID;
             this.targetSnapIn = targeted ? targetSnapIn : null;
+            this.parameter = parameter;
+        }
+
+        /// <summary>The object the command is about (e.g. the type of "ScreenModuleType.Edit").</summary>
+        public object Parameter
+        {
+            get { return parameter; }
         }
 
         public string CommandID

@@ -26,11 +26,21 @@ namespace Siemens.Welrator.Hmi.Utah
         }
 
         /// <summary>
-        /// Default-settings template placed in an editor when the item is used; null = the built-in default.
+        /// Default-settings template placed in an editor when the item is used; unless preconfigured, a new
+        /// built-in default holding the item's type name under "component_types".
         /// </summary>
         public IDataObject DataDescription
         {
-            get { return _dataDescription; }
+            get
+            {
+                if (_dataDescription != null)
+                {
+                    return _dataDescription;
+                }
+                UtahDataObject builtIn = new UtahDataObject();
+                builtIn.SetData("component_types", TypeName);
+                return builtIn;
+            }
             set { _dataDescription = value; }
         }
 

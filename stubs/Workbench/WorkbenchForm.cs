@@ -73,6 +73,9 @@ namespace Siemens.Welrator.Hmi.Utah.Workbench
             Controls.Add(content);
             Controls.Add(menu);
             MainMenuStrip = menu;
+
+            AttachSnapIn((SnapInBase)((IView)editor).SnapIn);
+            AttachSnapIn(new Siemens.Welrator.Hmi.Utah.Reports.Documentation.DocumentationSnapIn());
         }
 
         #region Public host API

@@ -128,7 +128,7 @@ namespace Siemens.Welrator.Hmi.Utah.Common.Base
             using (HmiJournal.Suspend())
             {
                 HmiFolder library = CreateFolder(HmiObjectHandle.Empty, "Library", FolderTypes.Standard);
-                CreateFolder(library.Handle, "LibraryLinks", FolderTypes.Standard);
+                CreateFolder(library.Handle, "LibraryLinks", FolderTypes.Standard).SourceHmiType = TypeResolver.LibraryLink;
             }
             HmiProject hmiProject = (HmiProject)project;
             hmiProject.Open(rootFolder.id, name);

@@ -1,5 +1,6 @@
 // Plain stand-in of the host workbench: the data object of clipboard and drag-and-drop.
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Siemens.Welrator.Hmi.Utah.Common.Services
@@ -9,6 +10,21 @@ namespace Siemens.Welrator.Hmi.Utah.Common.Services
     {
         public UtahDataObject()
         {
+        }
+
+        /// <summary>
+        /// As on Windows, a bitmap stored under its type name is also found under DataFormats.Bitmap (Mono's
+        /// DataObject registers a bitmap only as "System.Drawing.Bitmap").
+        /// </summary>
+        public override bool GetDataPresent(string format, bool autoConvert)
+        {
+            return base.GetDataPresent(format, autoConvert) || (format == DataFormats.Bitmap && base.GetDataPresent(typeof(Bitmap).FullName, false));
+        }
+
+        public override object GetData(string format, bool autoConvert)
+        {
+            object data = base.GetData(format, autoConvert);
+            return data == null && format == DataFormats.Bitmap ? base.GetData(typeof(Bitmap).FullName, false) : data;
         }
 
         /// <summary>A new UtahDataObject with copies of every value (values that cannot be copied are shared).</summary>

@@ -1,0 +1,279 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using IToolboxService = System.Drawing.Design.IToolboxService;
+using System.Reflection;
+using System.Windows.Forms;
+using Siemens.Welrator.Hmi.Utah;
+using Siemens.Welrator.Hmi.Utah.Device;
+using Siemens.Welrator.Hmi.Utah.Framework;
+using Siemens.Welrator.Hmi.Utah.Common.Base;
+using Siemens.Welrator.Hmi.Utah.Common.Services;
+using Siemens.Welrator.Hmi.Utah.Library;
+using Siemens.Welrator.Hmi.Utah.Workbench;
+using Xunit;
+
+namespace Library.Tests
+{
+    public class ToolboxItemTests
+    {
+        [Fact]
+        public void ClickSelectsAndTheEditorInsertsPointerDropsStampingKeepsKeysMove()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                test.Expand("Simple Objects");
+                IToolboxService toolbox = test.SnapIn.ToolboxService;
+                PaneItemCtrl line = FindItem(test, "Simple Objects", "Line");
+                Click(line);
+                Assert.Same(line.Item.ToolboxDataItem, toolbox.GetSelectedToolboxItem());
+
+                Assert.True(test.Workbench.Editor.InsertSelectedItem(new Point(10, 10)));
+                Assert.Equal("Line", test.Workbench.Editor.Objects[0]);
+                Assert.Null(toolbox.GetSelectedToolboxItem());
+
+                ToolStripButton stamping = ToolbarButton(test, "ID_Stamping");
+                stamping.PerformClick();
+                Assert.True(test.SnapIn.ToolboxService.Stamping);
+                Click(line);
+                test.Workbench.Editor.InsertSelectedItem(new Point(10, 60));
+                test.Workbench.Editor.InsertSelectedItem(new Point(10, 110));
+                Assert.Equal(3, test.Workbench.Editor.Objects.Count);
+                Assert.Same(line.Item.ToolboxDataItem, toolbox.GetSelectedToolboxItem());
+
+                ToolbarButton(test, "ID_Pointer").PerformClick();
+                Assert.Null(toolbox.GetSelectedToolboxItem());
+                stamping.PerformClick();
+                Assert.False(test.SnapIn.ToolboxService.Stamping);
+
+                Pane pane = test.SnapIn.ToolboxService.GetPane("Simple Objects", false);
+                Click(line);
+                Key(line, Keys.Down);
+                Assert.Equal(1, pane.SelectedIndexOfVisible);
+                Key(line, Keys.End);
+                Assert.Equal(pane.GetItemCount(CountArgs.AllItems) - 1, pane.SelectedIndexOfVisible);
+                Key(line, Keys.Home);
+                Assert.Equal(0, pane.SelectedIndexOfVisible);
+                Key(line, Keys.Escape);
+                Assert.Null(toolbox.GetSelectedToolboxItem());
+                Key(line, Keys.Control | Keys.A);
+                foreach (PaneItem item in pane.Items)
+                {
+                    Assert.True(item.Selected);
+                }
+            }
+        }
+
+        [Fact]
+        public void StatesFollowTheEditorViewAndTheDeviceType()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                ToolboxService service = test.SnapIn.ToolboxService;
+                Assert.Same(test.Workbench.Editor, test.SnapIn.CurrentEditView);
+                Assert.Equal(ToolboxItemState.Enabled, State(service, "Simple Objects", "Line"));
+                Assert.Equal(ToolboxItemState.Disabled, State(service, "Report Objects", "Alarm report"));
+                Assert.False(service.GetPane("Report Objects", false).Visible);
+                Assert.True(service.GetPane("Simple Objects", false).Visible);
+                Assert.Equal("Simple Objects", ((IToolboxService)service).SelectedCategory);
+
+                test.Workbench.EventManager.Fire("DeviceTypeChanged", test.Workbench, new DeviceTypeChangeEventArgs());
+                Assert.Null(test.SnapIn.CurrentEditView);
+                Assert.Equal(ToolboxItemState.Disabled, State(service, "Simple Objects", "Line"));
+                Assert.True(service.GetPane("Report Objects", false).Visible);
+
+                test.Workbench.EventManager.Fire("ViewSelectedEvent", test.Workbench, new ViewSelectedEventArgs(test.Workbench.Editor));
+                Assert.Equal(ToolboxItemState.Enabled, State(service, "Simple Objects", "Line"));
+                Assert.False(service.GetPane("Report Objects", false).Visible);
+            }
+        }
+
+        [Fact]
+        public void LibraryPaneMovesBetweenTheFramesAndStaysThereAfterARestart()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                Assert.False(test.SnapIn.IsFrameVisible("LibraryFrame"));
+                test.Expand("Library");
+                Assert.True(test.Command("LibCMD.LibraryInToolbox"));
+                Application.DoEvents();
+                Assert.True(test.SnapIn.IsFrameVisible("LibraryFrame"));
+                Assert.Null(((IPaneContainerManager)test.Toolbox).GetContentControl("Library"));
+
+                Assert.True(test.Close());
+                test.Start();
+                Assert.True(test.SnapIn.IsFrameVisible("LibraryFrame"));
+                Assert.Null(((IPaneContainerManager)test.Toolbox).GetContentControl("Library"));
+            }
+        }
+
+        [Fact]
+        public void DraggedItemFillsTheDataAndTheEditorCreatesItsObject()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                test.Expand("Simple Objects");
+                PaneItem line = FindItem(test, "Simple Objects", "Line").Item;
+                ToolboxDataItem dragged = ToolboxService.CreateToolboxDataItem(line.ToolboxDataItem);
+                Assert.False(dragged.IsPredefined);
+                UtahDataObject data = new UtahDataObject();
+                DataObjectHelpers.Fill(data, null, null, dragged, line.DisplayName, null, null, true, false);
+                Assert.Equal("Line", data.GetData("component_types"));
+
+                ScreenEditor editor = test.Workbench.Editor;
+                Point point = editor.PointToScreen(new Point(20, 20));
+                Raise(editor, "OnDragDrop", new DragEventArgs(data, 0, point.X, point.Y, DragDropEffects.All, DragDropEffects.Copy));
+                Assert.Equal(new[] { "Line" }, editor.Objects);
+                Assert.False(line.ToolboxDataItem.IsPredefined);
+            }
+        }
+
+        [Fact]
+        public void PreconfigurationEditMarksTheItemResetRestoresBothKeptAfterARestart()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                test.Expand("Simple Objects");
+                PaneItemCtrl line = FindItem(test, "Simple Objects", "Line");
+                Click(line);
+                System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
+                closer.Interval = 50;
+                closer.Tick += (sender, e) =>
+                {
+                    foreach (Form form in Application.OpenForms)
+                    {
+                        PropertyGrid grid = form.Modal ? (PropertyGrid)Find(form, c => c is PropertyGrid) : null;
+                        if (grid != null)
+                        {
+                            closer.Stop();
+                            ((ScreenEditor.ItemDefaults)grid.SelectedObject).Label = "Thick line";
+                            ((Button)form.AcceptButton).PerformClick();
+                            return;
+                        }
+                    }
+                };
+                closer.Start();
+                Assert.True(test.Command("LibCMD.PreconfigurationEdit"));
+                closer.Dispose();
+                Assert.Equal("Line *", line.DisplayName);
+                Click(line);
+                test.Workbench.Editor.InsertSelectedItem(new Point(10, 10));
+                Assert.Equal("Thick line", test.Workbench.Editor.Objects[0]);
+
+                Assert.True(test.Close());
+                test.Start();
+                test.Expand("Simple Objects");
+                line = FindItem(test, "Simple Objects", "Line");
+                Assert.True(line.Item.ToolboxDataItem.IsPredefined);
+                Click(line);
+                Assert.True(test.Command("LibCMD.PreconfigurationReset"));
+                Assert.Equal("Line", line.DisplayName);
+
+                Assert.True(test.Close());
+                test.Start();
+                Assert.False(test.SnapIn.ToolboxService.GetPane("Simple Objects", false).Items
+                    .Cast<PaneItem>().First(i => i.DisplayName == "Line").ToolboxDataItem.IsPredefined);
+            }
+        }
+
+        [Fact]
+        public void CultureChangeRereadsTooltipsAndItemNames()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                test.Expand("Simple Objects");
+                ToolStripButton pointer = ToolbarButton(test, "ID_Pointer");
+                pointer.ToolTipText = "stale";
+                PaneItem line = FindItem(test, "Simple Objects", "Line").Item;
+                line.ToolboxDataItem.DisplayName = "stale";
+
+                test.Workbench.EventManager.Fire("CultureChanged", test.Workbench, new HmiObjectEventArgs(null));
+                Assert.Equal("Pointer", pointer.ToolTipText);
+                Assert.Equal("Line", line.DisplayName);
+            }
+        }
+
+        #region Stand-ins and helpers
+
+        private static ToolboxItemState State(ToolboxService service, string paneKey, string displayName)
+        {
+            foreach (PaneItem item in service.GetPane(paneKey, false).Items)
+            {
+                if (item.DisplayName == displayName)
+                {
+                    return item.State;
+                }
+            }
+            throw new ArgumentException(displayName);
+        }
+
+        private static PaneItemCtrl FindItem(TestWorkbench test, string paneKey, string displayName)
+        {
+            Control pane = (Control)((IPaneContainerManager)test.Toolbox).GetContentControl(paneKey);
+            return (PaneItemCtrl)Find(pane, c => c is PaneItemCtrl && c.Visible && ((PaneItemCtrl)c).Item != null
+                && ((PaneItemCtrl)c).Item.DisplayName == displayName);
+        }
+
+        /// <summary>The visible toolbar button of the expanded pane whose name ends with the given id.</summary>
+        private static ToolStripButton ToolbarButton(TestWorkbench test, string id)
+        {
+            Control frame = test.Toolbox.Parent;
+            ToolStripButton found = null;
+            Find(frame, c =>
+            {
+                ToolStrip strip = c as ToolStrip;
+                if (strip != null && strip.Visible)
+                {
+                    foreach (ToolStripItem item in strip.Items)
+                    {
+                        if (item is ToolStripButton && item.Name != null && item.Name.EndsWith(id))
+                        {
+                            found = (ToolStripButton)item;
+                        }
+                    }
+                }
+                return found != null;
+            });
+            Assert.NotNull(found);
+            return found;
+        }
+
+        private static Control Find(Control parent, Predicate<Control> match)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (match(child))
+                {
+                    return child;
+                }
+                Control found = Find(child, match);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        private static void Click(PaneItemCtrl itemCtrl)
+        {
+            Raise(itemCtrl, "OnMouseEnter", EventArgs.Empty);
+            Raise(itemCtrl, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 3, 3, 0));
+            Raise(itemCtrl, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 3, 3, 0));
+            Application.DoEvents();
+        }
+
+        private static void Key(PaneItemCtrl itemCtrl, Keys keys)
+        {
+            Raise(itemCtrl, "OnKeyUp", new KeyEventArgs(keys));
+        }
+
+        private static void Raise(Control control, string handler, EventArgs e)
+        {
+            typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null)
+                .Invoke(control, new object[] { e });
+        }
+
+        #endregion
+    }
+}
