@@ -30,10 +30,15 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         #region Construction
 
         public DirectoryWatcher()
+            : this(true, NotifyFilters.DirectoryName)
+        {
+        }
+
+        protected DirectoryWatcher(bool includeSubdirectories, NotifyFilters notifyFilter)
         {
             _watcher = new FileSystemWatcher();
-            _watcher.IncludeSubdirectories = true;
-            _watcher.NotifyFilter = NotifyFilters.DirectoryName;
+            _watcher.IncludeSubdirectories = includeSubdirectories;
+            _watcher.NotifyFilter = notifyFilter;
             _watcher.Changed += new FileSystemEventHandler(OnChanged);
             _watcher.Created += new FileSystemEventHandler(OnCreated);
             _watcher.Deleted += new FileSystemEventHandler(OnDeleted);
@@ -55,7 +60,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         #region Public members
 
         /// <summary>
-        /// The object the events are raised through (e.g. the tree view); null raises them on the
+        /// The object the events are raised through (e.g. the tree or list view); null raises them on the
         /// watcher's thread.
         /// </summary>
         public ISynchronizeInvoke SynchronizingObject
@@ -117,9 +122,17 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         #region File system notifications
 
+        /// <summary>
+        /// True for the entries this watcher reports: folders.
+        /// </summary>
+        protected virtual bool IsReported(string fullPath)
+        {
+            return Directory.Exists(fullPath);
+        }
+
         private void OnChanged(object sender, FileSystemEventArgs e)
         {
-            if (Directory.Exists(e.FullPath))
+            if (IsReported(e.FullPath))
             {
                 Raise(Changed, new FileSystemEventArgs(e.ChangeType, _path, GetRelativePath(e.FullPath)));
             }
@@ -127,13 +140,13 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         private void OnCreated(object sender, FileSystemEventArgs e)
         {
-            if (Directory.Exists(e.FullPath))
+            if (IsReported(e.FullPath))
             {
                 Raise(Created, new FileSystemEventArgs(e.ChangeType, _path, GetRelativePath(e.FullPath)));
             }
         }
 
-        // A deleted entry can no longer be told apart; the receiver finds no folder for a file.
+        // A deleted entry can no longer be told apart; the receiver finds nothing for the other kind.
         private void OnDeleted(object sender, FileSystemEventArgs e)
         {
             Raise(Deleted, new FileSystemEventArgs(e.ChangeType, _path, GetRelativePath(e.FullPath)));
@@ -141,7 +154,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         private void OnRenamed(object sender, RenamedEventArgs e)
         {
-            if (Directory.Exists(e.FullPath))
+            if (IsReported(e.FullPath))
             {
                 Raise(Renamed, new RenamedEventArgs(e.ChangeType, _path, GetRelativePath(e.FullPath), GetRelativePath(e.OldFullPath)));
             }

@@ -177,6 +177,77 @@ namespace Library.Tests
         }
 
         [Fact]
+        public void OptionsDialogListsAndEditsItemsCancelRestoresThem()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                test.Expand("Simple Objects");
+                PaneItem line = FindItem(test, "Simple Objects", "Line").Item;
+                string listed = null;
+                string afterEdit = null;
+                int step = 0;
+                System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
+                closer.Interval = 50;
+                closer.Tick += (sender, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                    {
+                        System.Windows.Forms.TreeView tree = form is CfgForm
+                            ? (System.Windows.Forms.TreeView)Find(form, c => c is System.Windows.Forms.TreeView) : null;
+                        PropertyGrid grid = form.Modal ? (PropertyGrid)Find(form, c => c is PropertyGrid) : null;
+                        if (tree != null && step == 0)
+                        {
+                            step = 1;
+                            TreeNode pane = tree.Nodes.Cast<TreeNode>().First(n => n.Text == "Simple Objects");
+                            listed = string.Join(",", pane.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                            tree.SelectedNode = pane.Nodes.Cast<TreeNode>().First(n => n.Text == "Line");
+                            Button edit = (Button)Find(form, c => c.Name == "buttonEdit");
+                            form.BeginInvoke((MethodInvoker)edit.PerformClick);
+                        }
+                        else if (grid != null && step == 1)
+                        {
+                            step = 2;
+                            ((ScreenEditor.ItemDefaults)grid.SelectedObject).Label = "Thick line";
+                            ((Button)form.AcceptButton).PerformClick();
+                        }
+                        else if (tree != null && step == 2 && Application.OpenForms.Cast<Form>().All(f => !(f.Modal && f != form)))
+                        {
+                            closer.Stop();
+                            afterEdit = tree.SelectedNode.BackColor + " " + line.ToolboxDataItem.IsPredefined;
+                            ((Button)Find(form, c => c.Name == "buttonCancel")).PerformClick();
+                        }
+                    }
+                };
+                closer.Start();
+                ToolbarButton(test, "ID_Config").PerformClick();
+                closer.Dispose();
+                Assert.Contains("Line", listed.Split(','));
+                Assert.Equal("Color [LightGray] True", afterEdit);
+                Assert.False(line.ToolboxDataItem.IsPredefined);
+            }
+        }
+
+        [Fact]
+        public void WithTheFallbackSettingUnknownItemsGoToTheSnapInNamedOnThem()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                RuntimeSnapIn runtime = new RuntimeSnapIn();
+                test.Workbench.AttachSnapIn(runtime);
+                ToolboxService service = test.SnapIn.ToolboxService;
+                test.Workbench.EventManager.Fire("DeviceTypeChanged", test.Workbench, new DeviceTypeChangeEventArgs());
+                Assert.Empty(runtime.Asked);
+
+                test.Workbench.EventManager.Fire("ViewSelectedEvent", test.Workbench, new ViewSelectedEventArgs(test.Workbench.Editor));
+                Assert.Contains("Alarm report", runtime.Asked);
+                Assert.DoesNotContain("Polyline", runtime.Asked);
+                Assert.Equal(ToolboxItemState.Enabled, State(service, "Report Objects", "Alarm report"));
+                Assert.Equal(ToolboxItemState.Disabled, State(service, "Report Objects", "Recipe report"));
+                Assert.Equal(ToolboxItemState.Enabled, State(service, "Simple Objects", "Line"));
+            }
+        }
+
+        [Fact]
         public void CultureChangeRereadsTooltipsAndItemNames()
         {
             using (TestWorkbench test = new TestWorkbench())
@@ -194,6 +265,24 @@ namespace Library.Tests
         }
 
         #region Stand-ins and helpers
+
+        /// <summary>A snap-in named on the report items; it enables only the alarm report.</summary>
+        private class RuntimeSnapIn : SnapInBase, IToolboxUserDynamic
+        {
+            public readonly System.Collections.Generic.List<string> Asked = new System.Collections.Generic.List<string>();
+
+            public void SetToolboxItemsState(System.Collections.ICollection toolboxItems, IView currentView)
+            {
+                foreach (PaneItem item in toolboxItems)
+                {
+                    Asked.Add(item.DisplayName);
+                    if (item.DisplayName == "Alarm report")
+                    {
+                        item.State = ToolboxItemState.Enabled;
+                    }
+                }
+            }
+        }
 
         private static ToolboxItemState State(ToolboxService service, string paneKey, string displayName)
         {
