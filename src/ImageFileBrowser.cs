@@ -1467,6 +1467,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             // stored as "LibCMD.Toolbar.<name>", so the incoming ID must be that key plus a
             // 14-character suffix. An ID shorter than 14 characters throws.
             string toolTipKeyCommandName = commandID.Substring(0, commandID.Length - 14);
+            if (!_toolbarToolTips.ContainsKey(toolTipKeyCommandName))
+            {
+                return false;
+            }
 
             toolbarItem.ToolTipText = _toolbarToolTips[toolTipKeyCommandName];
 

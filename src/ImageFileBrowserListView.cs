@@ -169,6 +169,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 }
             }
 
+            _imageIndex = 1;	// reset the current image index
             // any files? An empty folder is watched at once, so images copied into it appear.
             if (extensionsFound.Count == 0)
             {
@@ -183,7 +184,6 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             // Reset some variables
             _remainingFiles = 0;
             _counter = 0;
-            _imageIndex = 1;	// reset the current image index
             _stopReading = false;
 
             // Go on !

@@ -106,8 +106,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         {
             FolderLinkTreeNode node = e.Node as FolderLinkTreeNode;
             string newName = string.Empty;
-            // An empty or cancelled label falls back to the node's current text, so a node is
-            // never renamed to an empty name.
+            // An empty or cancelled label falls back to the node's current text and cancels the
+            // edit, so a node is never renamed to an empty name.
             if (e.Label != null && e.Label.Length != 0)
             {
                 newName = e.Label;
@@ -115,6 +115,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             else if (node != null)
             {
                 newName = node.Text;
+                e.CancelEdit = true;
             }
             // Do the renaming
             if (node != null)

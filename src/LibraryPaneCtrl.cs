@@ -2086,6 +2086,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             }
             else
             {
+                e.CancelEdit = true;
                 resort = this._creatingCategory;
             }
             // The creation flag lasts for exactly one label edit. It is set by

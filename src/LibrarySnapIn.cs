@@ -864,6 +864,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					UISettings toolboxSettings = new UISettings();
 					toolboxSettings.ReadFromDisk(fileNameLegacy);
 					uiSettings = new UISettingsEx(toolboxSettings);
+					_legacyUISettings = toolboxSettings;
 				}
 				else
 				{
@@ -900,6 +901,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 		}
 
 		bool _useSnapInFallbackStrategy = false;
+		UISettings _legacyUISettings = null;
 		private void CreateToolboxAndLibraryResource()
 		{
 			// Check which fallback strategy for ToolboxItems should be used.
@@ -1005,6 +1007,19 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				}
 			}
 
+			// A converted legacy file gives each pane its own icon size, after the frames' settings.
+			foreach (ToolboxContainer container in frames.Values)
+			{
+				foreach (IPane pane in ToolboxService.Panes)
+				{
+					PaneCtrl paneCtrl = ((IPaneContainerManager)container.ToolboxCtrl).GetContentControl(pane.Name) as PaneCtrl;
+					if (paneCtrl != null)
+					{
+						paneCtrl.ImportOldUISettings(_legacyUISettings);
+					}
+				}
+			}
+
 			// The library frame is shown only when it holds the library pane. Otherwise it stays
 			// hidden even though it exists.
 			bool makeVisible = !LibraryInToolboxframe;
@@ -1014,7 +1029,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			UiSimplifier uiSimplifier = new UiSimplifier(this.Context);
 			if (uiSimplifier != null)
 			{
-				EditView = uiSimplifier.ActiveView;
+				EditView = uiSimplifier.ActiveFrame;
 			}
 
 			// Runs last, so item states and pane visibility reflect the view that was just chosen.
@@ -1279,7 +1294,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
 							// The pane the user just clicked becomes the default pane for this
 							// snap-in type. The default read above is the previous one.
-							if (specifiedPane != null)	//  Note: latest user clicked pane category (e.g. a)
+							if (specifiedPane != null && !ToolboxService.ChangingCultureInProgress)	//  Note: latest user clicked pane category (e.g. a)
 							{
 								_snapInSettings.SetDefaultPane(snapInType.Name, specifiedPane.Name);
 							}

@@ -872,6 +872,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
 				// Setting Sorted to the value it already has does not sort again, so it is toggled
 				// off and on to force a new sort.
+				// Mono's TreeView keeps painting the old node positions when Sorted is set during an
+				// update, so the sort runs outside the update.
+				EndUpdate();
 				if (Sorted)
 				{
 					Sorted = false;
@@ -879,6 +882,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				}
 				else
 					Sorted = true;
+				BeginUpdate();
 				if (dummyNode != null) dummyNode.Remove();
 				_internalTreeViewChange = false;
 

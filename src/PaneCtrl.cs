@@ -1078,8 +1078,12 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
             // Drops the last 14 characters of commandID to get the key into toolbarToolTips. A
             // commandID shorter than 14 characters throws ArgumentOutOfRangeException, and an
-            // unknown key gives a null tooltip.
+            // unknown key leaves the tooltip alone and the command unhandled.
             string toolbarCommand = commandID.Substring(0, commandID.Length-14);
+            if (!toolbarToolTips.ContainsKey(toolbarCommand))
+            {
+                return bHandled;
+            }
             item.ToolTipText = toolbarToolTips[toolbarCommand];
             bHandled = true;
             return bHandled;

@@ -327,6 +327,11 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			}
 		}
 
+		protected override bool IsInputKey( Keys keyData )
+		{
+			return keyData == Keys.Down || keyData == Keys.Up || keyData == Keys.Left || keyData == Keys.Right || base.IsInputKey( keyData );
+		}
+
 		#region OnPaint
 
 		/// <summary>

@@ -889,6 +889,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					break;
 			}
 		}
+		protected override bool IsInputKey(Keys keyData)
+		{
+			return keyData==Keys.Down || keyData==Keys.Up || keyData==Keys.Left || keyData==Keys.Right || base.IsInputKey(keyData);
+		}
 		protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
 		{
 			base.OnPaint(e);

@@ -543,6 +543,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					_bigIcons = true;
 				}
 			}
+			if (_bigIcons == false)
+				_showText = true;
 
 			IPaneContainerCtrl paneContainerCtrl = null;
 			for (int i = 0; i < _PCM_paneContainers.Count; ++i)
@@ -565,7 +567,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			_showText = newValue;
 
 			// Hiding text with small icons is not allowed; this path turns text back on through
-			// EnableBigIcons(false) and leaves _showText false.
+			// EnableBigIcons(false).
 			if (!_showText && !_bigIcons)
 			{
 				((IPaneContainerManager)this).EnableBigIcons(false);

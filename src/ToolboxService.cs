@@ -937,15 +937,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         CategoryNameCollection IToolboxService.CategoryNames
         {
-            get
-            {
-                string[] names = new string[_panes.Count];
-                for (int i = 0; i < names.Length; i++)
-                {
-                    names[i] = ((Pane)_panes[i]).name;
-                }
-                return new CategoryNameCollection(names);
-            }
+            get { return null; }
         }
 
         void IToolboxService.Refresh()
@@ -955,62 +947,55 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         ToolboxItem IToolboxService.GetSelectedToolboxItem(IDesignerHost host)
         {
-            return GetSelectedToolboxItem();
+            return null;
         }
 
         void IToolboxService.SetSelectedToolboxItem(ToolboxItem toolboxItem)
         {
-            FireSelectedItemChanged(toolboxItem);
         }
 
         ToolboxItemCollection IToolboxService.GetToolboxItems()
         {
-            return CollectToolboxItems(null);
+            return null;
         }
 
         ToolboxItemCollection IToolboxService.GetToolboxItems(IDesignerHost host)
         {
-            return CollectToolboxItems(null);
+            return null;
         }
 
         ToolboxItemCollection IToolboxService.GetToolboxItems(string category)
         {
-            return CollectToolboxItems(category);
+            return null;
         }
 
         ToolboxItemCollection IToolboxService.GetToolboxItems(string category, IDesignerHost host)
         {
-            return CollectToolboxItems(category);
+            return null;
         }
 
         void IToolboxService.AddToolboxItem(ToolboxItem toolboxItem)
         {
-            AddToolboxItem(toolboxItem, _selectedCategory);
         }
 
         void IToolboxService.AddToolboxItem(ToolboxItem toolboxItem, string category)
         {
-            AddToolboxItem(toolboxItem, category);
         }
 
         void IToolboxService.AddLinkedToolboxItem(ToolboxItem toolboxItem, IDesignerHost host)
         {
-            AddToolboxItem(toolboxItem, _selectedCategory);
         }
 
         void IToolboxService.AddLinkedToolboxItem(ToolboxItem toolboxItem, string category, IDesignerHost host)
         {
-            AddToolboxItem(toolboxItem, category);
         }
 
         void IToolboxService.RemoveToolboxItem(ToolboxItem toolboxItem)
         {
-            RemoveToolboxItem(toolboxItem, null);
         }
 
         void IToolboxService.RemoveToolboxItem(ToolboxItem toolboxItem, string category)
         {
-            RemoveToolboxItem(toolboxItem, category);
         }
 
         void IToolboxService.AddCreator(ToolboxItemCreatorCallback creator, string format)
@@ -1031,7 +1016,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         object IToolboxService.SerializeToolboxItem(ToolboxItem toolboxItem)
         {
-            return toolboxItem;
+            return null;
         }
 
         ToolboxItem IToolboxService.DeserializeToolboxItem(object serializedObject)
@@ -1041,17 +1026,17 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         ToolboxItem IToolboxService.DeserializeToolboxItem(object serializedObject, IDesignerHost host)
         {
-            return serializedObject as ToolboxItem;
+            return null;
         }
 
         bool IToolboxService.IsSupported(object serializedObject, IDesignerHost host)
         {
-            return serializedObject is ToolboxItem;
+            return false;
         }
 
         bool IToolboxService.IsSupported(object serializedObject, ICollection filterAttributes)
         {
-            return serializedObject is ToolboxItem;
+            return false;
         }
 
         bool IToolboxService.IsToolboxItem(object serializedObject)
@@ -1061,64 +1046,12 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         bool IToolboxService.IsToolboxItem(object serializedObject, IDesignerHost host)
         {
-            return serializedObject is ToolboxItem;
+            return false;
         }
 
         bool IToolboxService.SetCursor()
         {
             return false;
-        }
-
-        private ToolboxItemCollection CollectToolboxItems(string category)
-        {
-            ArrayList result = new ArrayList();
-            foreach (Pane pane in _panes)
-            {
-                if (category != null && pane.name != category)
-                {
-                    continue;
-                }
-                foreach (PaneItem item in pane.Items)
-                {
-                    if (item.ToolboxDataItem != null)
-                    {
-                        result.Add(item.ToolboxDataItem);
-                    }
-                }
-            }
-            return new ToolboxItemCollection((ToolboxItem[])result.ToArray(typeof(ToolboxItem)));
-        }
-
-        private void AddToolboxItem(ToolboxItem toolboxItem, string category)
-        {
-            ToolboxDataItem dataItem = toolboxItem as ToolboxDataItem;
-            Pane pane = GetPane(category, false);
-            if (dataItem == null || pane == null || pane is LibraryPane)
-            {
-                return;
-            }
-            pane.AddItem(new PaneItem(pane, dataItem));
-            FireEvent(ToolboxServiceEvents.PaneItemsChanged, pane);
-        }
-
-        private void RemoveToolboxItem(ToolboxItem toolboxItem, string category)
-        {
-            foreach (Pane pane in _panes)
-            {
-                if ((category != null && pane.name != category) || pane is LibraryPane)
-                {
-                    continue;
-                }
-                foreach (PaneItem item in pane.Items)
-                {
-                    if (item.ToolboxDataItem == toolboxItem)
-                    {
-                        pane.RemoveItem(item);
-                        FireEvent(ToolboxServiceEvents.PaneItemsChanged, pane);
-                        return;
-                    }
-                }
-            }
         }
         #endregion
     }

@@ -8,10 +8,9 @@ using System.Threading;
 using System.Windows.Forms;
 using Siemens.Welrator.Hmi.Utah;
 using Siemens.Welrator.Hmi.Utah.Common.Services;
-using Siemens.Welrator.Hmi.Utah.Framework;
 using Siemens.Welrator.Hmi.Utah.Library;
-using Siemens.Welrator.Hmi.Utah.Workbench;
 using Xunit;
+using static Library.Tests.TestWorkbench;
 
 namespace Library.Tests
 {
@@ -51,13 +50,6 @@ namespace Library.Tests
             return "<FolderLink><DisplayName>" + name + "</DisplayName><Path>" + path + "</Path></FolderLink>";
         }
 
-        private static void WriteLinks(string path, string type, string links)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, "<?xml version=\"1.0\"?><ImageFileBrowser Version=\"1.00\"><FolderLinks" +
-                (type == null ? "" : " Type=\"" + type + "\"") + ">" + links + "</FolderLinks></ImageFileBrowser>");
-        }
-
         /// <summary>A start with the image browser pane expanded.</summary>
         private TestWorkbench StartBrowsing()
         {
@@ -73,12 +65,12 @@ namespace Library.Tests
 
         private static ImageFileBrowserTreeView Tree(TestWorkbench test)
         {
-            return (ImageFileBrowserTreeView)Browser(test).Controls.Find("treeViewImageFileBrowser", true)[0];
+            return Find<ImageFileBrowserTreeView>(Browser(test), "treeViewImageFileBrowser");
         }
 
         private static ImageFileBrowserListView List(TestWorkbench test)
         {
-            return (ImageFileBrowserListView)Browser(test).Controls.Find("listViewImageFileBrowser", true)[0];
+            return Find<ImageFileBrowserListView>(Browser(test), "listViewImageFileBrowser");
         }
 
         private static List<string> Texts(IEnumerable<object> items)
@@ -141,51 +133,12 @@ namespace Library.Tests
             return true;
         }
 
-        /// <summary>Drives the folder link dialog as soon as it shows; cancels it if it is still open afterwards.</summary>
-        private static void WhenDialogShows(Action<FolderLinkDialog> drive)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms)
-                {
-                    FolderLinkDialog dialog = form as FolderLinkDialog;
-                    if (dialog != null && dialog.Visible)
-                    {
-                        timer.Stop();
-                        timer.Dispose();
-                        try
-                        {
-                            drive(dialog);
-                        }
-                        finally
-                        {
-                            if (dialog.Visible && dialog.DialogResult == DialogResult.None)
-                            {
-                                dialog.DialogResult = DialogResult.Cancel;
-                            }
-                        }
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-        }
-
         private static bool PressOk(FolderLinkDialog dialog, string name, string path)
         {
             dialog.LinkName = name;
             dialog.Path = path;
-            ((System.Windows.Forms.Button)dialog.Controls.Find("buttonCreate", true)[0]).PerformClick();
+            Find<Button>(dialog, "buttonCreate").PerformClick();
             return dialog.DialogResult == DialogResult.OK;
-        }
-
-        private static bool Enabled(TestWorkbench test, string commandId)
-        {
-            HostMenuItem item = new HostMenuItem(new ToolStripMenuItem(), commandId);
-            ((ICommandTarget)test.Toolbox).OnCommand(item, new CommandArgs(commandId + ".UpdateCommandUI", null));
-            return item.Enabled;
         }
 
         #endregion
@@ -242,21 +195,22 @@ namespace Library.Tests
             string photos = NewFolder("Photos");
             using (TestWorkbench test = StartBrowsing())
             {
-                bool accepted = false;
-                WhenDialogShows(dialog =>
+                Dialogs(() => Assert.True(test.Command("LibCMD.AddFolderLink")), form =>
                 {
+                    FolderLinkDialog dialog = (FolderLinkDialog)form;
                     Assert.Equal(FolderLinkDialogModes.Add, dialog.DialogMode);
-                    accepted = PressOk(dialog, "Photos", photos);
+                    Assert.True(PressOk(dialog, "Photos", photos));
                 });
-                Assert.True(test.Command("LibCMD.AddFolderLink"));
-                Assert.True(accepted);
                 FolderLinkTreeNode link = Link(Tree(test).Nodes[1], "Photos");
                 Assert.True(link.IsValid);
 
                 Tree(test).SelectedNode = link;
-                Assert.True(Enabled(test, "LibCMD.EditFolderLink"));
-                WhenDialogShows(dialog => PressOk(dialog, "Holiday", photos));
-                Assert.True(test.Command("LibCMD.EditFolderLink"));
+                Assert.True(UpdateUI(test, "LibCMD.EditFolderLink").Enabled);
+                Dialogs(() => Assert.True(test.Command("LibCMD.EditFolderLink")), form => Assert.True(PressOk((FolderLinkDialog)form, "Holiday", photos)));
+                Assert.Equal("Holiday", link.Text);
+                // An empty label keeps the name.
+                Assert.True(test.Command("LibCMD.RenameFolderLink"));
+                EndLabelEdit(Tree(test), link, "");
                 Assert.Equal("Holiday", link.Text);
                 Assert.True(test.Close());
 
@@ -297,14 +251,14 @@ namespace Library.Tests
             {
                 ImageFileBrowserTreeView tree = Tree(test);
                 tree.SelectedNode = Link(tree.Nodes[0], "Graphics");
-                Assert.False(Enabled(test, "LibCMD.EditFolderLink"));
-                Assert.False(Enabled(test, "LibCMD.RenameFolderLink"));
-                Assert.False(Enabled(test, "LibCMD.RemoveFolderLink"));
+                Assert.False(UpdateUI(test, "LibCMD.EditFolderLink").Enabled);
+                Assert.False(UpdateUI(test, "LibCMD.RenameFolderLink").Enabled);
+                Assert.False(UpdateUI(test, "LibCMD.RemoveFolderLink").Enabled);
                 Assert.True(test.Command("LibCMD.RemoveFolderLink"));
                 Assert.NotNull(Link(tree.Nodes[0], "Graphics"));
 
                 tree.SelectedNode = Link(tree.Nodes[1], "Mine");
-                Assert.True(Enabled(test, "LibCMD.RemoveFolderLink"));
+                Assert.True(UpdateUI(test, "LibCMD.RemoveFolderLink").Enabled);
                 Assert.True(test.Command("LibCMD.RemoveFolderLink"));
                 Assert.Empty(tree.Nodes[1].Nodes);
                 // Refreshing the list does not select the removed link again.
@@ -364,10 +318,14 @@ namespace Library.Tests
         public void ListFollowsImagesCreatedRenamedAndDeletedInAFolderThatHadNone()
         {
             string empty = NewFolder("Empty");
-            WriteLinks(Path.Combine(_userDirectory, "Data", "UserFolderLinks.config"), null, LinkXml("Empty", empty));
+            string full = NewFolder("Full");
+            WriteImage(Path.Combine(full, "a.png"));
+            WriteLinks(Path.Combine(_userDirectory, "Data", "UserFolderLinks.config"), null, LinkXml("Full", full) + LinkXml("Empty", empty));
             using (TestWorkbench test = StartBrowsing())
             {
                 ImageFileBrowserListView list = List(test);
+                Tree(test).SelectedNode = Link(Tree(test).Nodes[1], "Full");
+                Assert.True(WaitFor(() => list.Items.Count == 1 && list.Items[0].ImageIndex > 0));
                 Tree(test).SelectedNode = Link(Tree(test).Nodes[1], "Empty");
                 Assert.Equal(empty, list.DisplayedPath);
                 Assert.Empty(list.Items);
@@ -375,6 +333,8 @@ namespace Library.Tests
                 WriteImage(Path.Combine(empty, "new.png"));
                 File.WriteAllText(Path.Combine(empty, "notes.txt"), "no image");
                 Assert.True(WaitFor(() => Texts(list).Contains("new.png")));
+                // The thumbnail of the new image is in the image list.
+                Assert.InRange(list.Items[0].ImageIndex, 1, list.LargeImageList.Images.Count - 1);
                 File.Move(Path.Combine(empty, "new.png"), Path.Combine(empty, "renamed.PNG"));
                 Assert.True(WaitFor(() => Texts(list).Contains("renamed.PNG") && !Texts(list).Contains("new.png")));
                 File.Delete(Path.Combine(empty, "renamed.PNG"));

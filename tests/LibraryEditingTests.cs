@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Siemens.Welrator.Hmi.Utah.Common.Base;
@@ -14,6 +15,7 @@ using Siemens.Welrator.Hmi.Utah.Library;
 using Siemens.Welrator.Hmi.Utah.Workbench;
 using Xunit;
 using LibraryModel = Siemens.Welrator.Hmi.Utah.Library.Library;
+using static Library.Tests.TestWorkbench;
 
 namespace Library.Tests
 {
@@ -25,7 +27,7 @@ namespace Library.Tests
             using (TestWorkbench test = new TestWorkbench())
             {
                 LibraryPaneCtrl paneCtrl = OpenProjectLibrary(test);
-                TreeView tree = Tree(paneCtrl);
+                LibraryTreeView tree = Tree(paneCtrl);
                 LibraryModel library = (LibraryModel)paneCtrl.SelectedLibrary;
                 tree.Focus();
                 Application.DoEvents();
@@ -36,7 +38,7 @@ namespace Library.Tests
                 Assert.Single(library.SubCategories);
                 SubCategory first = (SubCategory)First(library.SubCategories);
                 Assert.Equal("New category", first.Name);
-                TreeNode node = FindNode(tree, first);
+                TreeNode node = tree.Find(first);
                 Assert.True(node.IsEditing);
                 EndLabelEdit(tree, node, "Parts");
                 Assert.Equal("Parts", first.Name);
@@ -45,52 +47,52 @@ namespace Library.Tests
                 tree.SelectedNode = ProjectNode(tree);
                 test.Command("LibCMD.NewCategory");
                 SubCategory second = FindCategory(library, "New category");
-                EndLabelEdit(tree, FindNode(tree, second), "Spare");
-                tree.SelectedNode = FindNode(tree, second);
+                EndLabelEdit(tree, tree.Find(second), "Spare");
+                tree.SelectedNode = tree.Find(second);
                 Assert.True(test.Command("LibCMD.CategoryRename"));
                 EndLabelEdit(tree, tree.SelectedNode, "Tools");
                 Assert.Equal("Tools", second.Name);
 
                 // copy "Parts" into "Tools", then cut "Tools" and paste it at the top
-                tree.SelectedNode = FindNode(tree, first);
+                tree.SelectedNode = tree.Find(first);
                 Assert.True(test.Command("Edit.Copy"));
-                tree.SelectedNode = FindNode(tree, second);
+                tree.SelectedNode = tree.Find(second);
                 Assert.True(test.Command("Edit.Paste"));
                 Application.DoEvents();
                 Assert.Equal(new[] { "Parts" }, Names(second.SubCategories));
                 Assert.Equal(2, library.SubCategories.Count);
 
                 Assert.Equal("Parts", tree.SelectedNode.Text);
-                tree.SelectedNode = FindNode(tree, second);
+                tree.SelectedNode = tree.Find(second);
                 Assert.True(test.Command("Edit.Cut"));
                 Application.DoEvents();
                 Assert.Equal(new[] { "Parts" }, Names(library.SubCategories));
-                tree.SelectedNode = FindNode(tree, first);
+                tree.SelectedNode = tree.Find(first);
                 Assert.True(test.Command("Edit.Paste"));
                 Application.DoEvents();
                 SubCategory tools = FindCategory(first, "Tools");
                 Assert.Equal(new[] { "Parts" }, Names(tools.SubCategories));
-                Assert.NotNull(FindNode(tree, tools));
+                Assert.NotNull(tree.Find(tools));
 
-                tree.SelectedNode = FindNode(tree, tools);
+                tree.SelectedNode = tree.Find(tools);
                 Assert.True(test.Command("Edit.Delete"));
                 Application.DoEvents();
                 Assert.Empty(first.SubCategories);
-                Assert.Null(FindNode(tree, tools));
+                Assert.Null(tree.Find(tools));
 
                 // dragging "Parts" onto a new top category moves it; onto another library copies it
                 tree.SelectedNode = ProjectNode(tree);
                 test.Command("LibCMD.NewCategory");
-                EndLabelEdit(tree, FindNode(tree, FindCategory(library, "New category")), "Target");
+                EndLabelEdit(tree, tree.Find(FindCategory(library, "New category")), "Target");
                 SubCategory target = FindCategory(library, "Target");
-                Assert.Equal(DragDropEffects.Move, Drag(paneCtrl, FindNode(tree, first), FindNode(tree, target), 0));
+                Assert.Equal(DragDropEffects.Move, Drag(paneCtrl, tree.Find(first), tree.Find(target), 0));
                 Assert.Equal(new[] { "Target" }, Names(library.SubCategories));
                 SubCategory moved = FindCategory(target, "Parts");
-                Assert.NotNull(FindNode(tree, moved));
+                Assert.NotNull(tree.Find(moved));
 
-                LibraryModel other = CreateFileLibrary(test, "Other");
-                TreeNode otherNode = FindLibraryNode(tree, other);
-                Assert.Equal(DragDropEffects.Copy, Drag(paneCtrl, FindNode(tree, moved), otherNode, 0));
+                LibraryModel other = CreateLibrary(test, "Other");
+                TreeNode otherNode = tree.Find(other);
+                Assert.Equal(DragDropEffects.Copy, Drag(paneCtrl, tree.Find(moved), otherNode, 0));
                 Assert.Equal(new[] { "Parts" }, Names(other.SubCategories));
                 Assert.Equal(new[] { "Parts" }, Names(target.SubCategories));
             }
@@ -145,6 +147,39 @@ namespace Library.Tests
         }
 
         [Fact]
+        public void TextCopiedInAnotherProgramAfterACopyInTheEditorPastesAsText()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                LibraryPaneCtrl paneCtrl = OpenProjectLibrary(test);
+                LibraryModel library = (LibraryModel)paneCtrl.SelectedLibrary;
+                InsertEditorObject(test, "Module_1");
+                string text = Path.Combine(test.UserDirectory, "text.txt");
+                File.WriteAllText(text, "Hello pump");
+                CopyInOtherProgram(text, null);
+                Assert.True(test.Command("Edit.Paste"));
+                Assert.Equal(new[] { "Text_Hello pump" }, ItemNames(library));
+            }
+        }
+
+        [Fact]
+        public void AnImageCopiedInAnotherProgramIsNotOfferedForPaste()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                LibraryPaneCtrl paneCtrl = OpenProjectLibrary(test);
+                LibraryModel library = (LibraryModel)paneCtrl.SelectedLibrary;
+                InsertEditorObject(test, "Module_1");
+                string image = Path.Combine(test.UserDirectory, "Valve.png");
+                new Bitmap(40, 30).Save(image, System.Drawing.Imaging.ImageFormat.Png);
+                CopyInOtherProgram(image, "image/png");
+                Assert.False(UpdateUI(test, "Edit.Paste").Enabled);
+                test.Command("Edit.Paste");
+                Assert.Empty(ItemNames(library));
+            }
+        }
+
+        [Fact]
         public void ItemsAreRenamedDeletedCopiedMovedAndDraggedIntoTheEditor()
         {
             using (TestWorkbench test = new TestWorkbench())
@@ -167,7 +202,7 @@ namespace Library.Tests
                 paneCtrl.Focus();
                 pane.ActiveItem = item;
                 Assert.True(test.Command("Edit.Copy"));
-                Tree(paneCtrl).SelectedNode = FindNode(Tree(paneCtrl), category);
+                Tree(paneCtrl).SelectedNode = Tree(paneCtrl).Find(category);
                 paneCtrl.Focus();
                 Assert.True(test.Command("Edit.Paste"));
                 Assert.Equal(new[] { "Drive" }, ItemNames(library, category));
@@ -178,23 +213,23 @@ namespace Library.Tests
                 pane.ActiveItem = FindItem(library, "Drive");
                 Assert.True(test.Command("Edit.Cut"));
                 Assert.Empty(ItemNames(library));
-                LibraryModel other = CreateFileLibrary(test, "Other");
-                Tree(paneCtrl).SelectedNode = FindLibraryNode(Tree(paneCtrl), other);
+                LibraryModel other = CreateLibrary(test, "Other");
+                Tree(paneCtrl).SelectedNode = Tree(paneCtrl).Find(other);
                 paneCtrl.Focus();
                 Assert.True(test.Command("Edit.Paste"));
                 Assert.Equal(new[] { "Drive" }, ItemNames(other));
 
                 // dragged onto another category of its library the item moves; from another library Shift moves it
                 SubCategory spare = (SubCategory)library.CreateCategory("Spare", null);
-                Assert.Equal(DragDropEffects.Move, DragItem(paneCtrl, FindNode(Tree(paneCtrl), category), "Drive", FindNode(Tree(paneCtrl), spare), 0));
+                Assert.Equal(DragDropEffects.Move, DragItem(paneCtrl, Tree(paneCtrl).Find(category), "Drive", Tree(paneCtrl).Find(spare), 0));
                 Assert.Equal(new[] { "Drive" }, ItemNames(library, spare));
                 Assert.Empty(ItemNames(library, category));
-                Assert.Equal(DragDropEffects.Move, DragItem(paneCtrl, FindLibraryNode(Tree(paneCtrl), other), "Drive", FindNode(Tree(paneCtrl), spare), 5));
+                Assert.Equal(DragDropEffects.Move, DragItem(paneCtrl, Tree(paneCtrl).Find(other), "Drive", Tree(paneCtrl).Find(spare), 5));
                 Assert.Equal(new[] { "Drive", "Drive" }, ItemNames(library, spare));
                 Assert.Empty(ItemNames(other));
 
                 // dragged into the editor, the item creates its objects there
-                Tree(paneCtrl).SelectedNode = FindNode(Tree(paneCtrl), spare);
+                Tree(paneCtrl).SelectedNode = Tree(paneCtrl).Find(spare);
                 pane.ActiveItem = FindItem(library, spare, "Drive");
                 IDataObject data = new UtahDataObject();
                 paneCtrl.FillDataObject(data, (LibraryPaneItem)pane.ActiveItem, true, false);
@@ -224,23 +259,21 @@ namespace Library.Tests
                 LibraryPaneOf(test).ActiveItem = item;
 
                 string shown = null;
-                WhenDialogShows(form =>
+                Dialogs(() => Assert.True(test.Command("LibCMD.PropertiesLibItem")), form =>
                 {
-                    shown = form.Controls.Find("comment", true)[0].Text;
-                    form.Controls.Find("comment", true)[0].Text = "checked";
-                    ((Button)form.Controls.Find("ok", true)[0]).PerformClick();
+                    shown = Find<Control>(form, "comment").Text;
+                    Find<Control>(form, "comment").Text = "checked";
+                    Find<Button>(form, "ok").PerformClick();
                 });
-                Assert.True(test.Command("LibCMD.PropertiesLibItem"));
                 Assert.Equal(string.Empty, shown);
                 Assert.Equal("checked", item.Comment);
 
                 LibraryPaneOf(test).ActiveItem = item;
-                WhenDialogShows(form =>
+                Dialogs(() => Assert.True(test.Command("LibCMD.PropertiesLibItem")), form =>
                 {
-                    form.Controls.Find("comment", true)[0].Text = "dropped";
+                    Find<Control>(form, "comment").Text = "dropped";
                     form.Close();
                 });
-                Assert.True(test.Command("LibCMD.PropertiesLibItem"));
                 Assert.Equal("checked", item.Comment);
             }
         }
@@ -253,7 +286,7 @@ namespace Library.Tests
                 LibraryPaneCtrl paneCtrl = OpenProjectLibrary(test);
                 LibraryModel library = (LibraryModel)paneCtrl.SelectedLibrary;
                 SubCategory category = (SubCategory)library.CreateCategory("Parts", null);
-                Tree(paneCtrl).SelectedNode = FindNode(Tree(paneCtrl), category);
+                Tree(paneCtrl).SelectedNode = Tree(paneCtrl).Find(category);
                 UtahClipboard.SetDataObject(new DataObject(DataFormats.Text, "Hello"));
                 test.Command("Edit.Paste");
                 ILibraryItem libraryItem = FindItem(library, category, "Text_Hello").GetLibraryItem();
@@ -313,10 +346,10 @@ namespace Library.Tests
                 LibraryPaneCtrl paneCtrl = OpenProjectLibrary(test);
                 LibraryModel library = (LibraryModel)paneCtrl.SelectedLibrary;
                 SubCategory category = (SubCategory)library.CreateCategory("Parts", null);
-                Tree(paneCtrl).SelectedNode = FindNode(Tree(paneCtrl), category);
+                Tree(paneCtrl).SelectedNode = Tree(paneCtrl).Find(category);
                 UtahClipboard.SetDataObject(new DataObject(new Bitmap(64, 32)));
                 test.Command("Edit.Paste");
-                CreateFileLibrary(test, "Other");
+                CreateLibrary(test, "Other");
                 string folder = Path.Combine(test.UserDirectory, "report");
                 Directory.CreateDirectory(folder);
                 string file = Path.Combine(folder, "library.xml");
@@ -342,25 +375,22 @@ namespace Library.Tests
                 LibraryModel library = (LibraryModel)paneCtrl.SelectedLibrary;
                 SubCategory category = (SubCategory)library.CreateCategory("Parts", null);
                 category.CreateCategory("Sub");
-                TreeView tree = Tree(paneCtrl);
+                LibraryTreeView tree = Tree(paneCtrl);
                 Assert.Equal("true", System.Configuration.ConfigurationManager.AppSettings["AllowLibraryPropertyTable"]);
                 {
                     object shown = null;
                     tree.SelectedNode = ProjectNode(tree);
-                    WhenDialogShows(form => { shown = ((PropertyGrid)form.Controls[0]).SelectedObject; form.Close(); });
-                    DoubleClickWith(tree, Keys.Control | Keys.Shift);
+                    Dialogs(() => DoubleClickWith(tree, Keys.Control | Keys.Shift), form => { shown = ((PropertyGrid)form.Controls[0]).SelectedObject; form.Close(); });
                     Assert.Equal(1, shown.GetType().GetProperty("NumberOfCategories").GetValue(shown));
                     Assert.Equal(2, shown.GetType().GetProperty("NumberOfAllCategories").GetValue(shown));
 
-                    tree.SelectedNode = FindNode(tree, category);
-                    WhenDialogShows(form => { shown = ((PropertyGrid)form.Controls[0]).SelectedObject; form.Close(); });
-                    DoubleClickWith(tree, Keys.Control | Keys.Shift);
+                    tree.SelectedNode = tree.Find(category);
+                    Dialogs(() => DoubleClickWith(tree, Keys.Control | Keys.Shift), form => { shown = ((PropertyGrid)form.Controls[0]).SelectedObject; form.Close(); });
                     Assert.Equal("SubCategoryProperties", shown.GetType().Name);
 
                     tree.SelectedNode = ProjectNode(tree);
                     string explorer = null;
-                    WhenDialogShows(form => { explorer = ((TreeView)form.Controls[0]).Nodes[0].Text; form.Close(); });
-                    DoubleClickWith(tree, Keys.Control | Keys.Shift | Keys.Alt);
+                    Dialogs(() => DoubleClickWith(tree, Keys.Control | Keys.Shift | Keys.Alt), form => { explorer = ((TreeView)form.Controls[0]).Nodes[0].Text; form.Close(); });
                     Assert.Equal("Parts (HmiFolder)", explorer);
                 }
             }
@@ -375,11 +405,11 @@ namespace Library.Tests
                 LibraryModel library = (LibraryModel)paneCtrl.SelectedLibrary;
                 SubCategory parent = (SubCategory)library.CreateCategory("A", null);
                 SubCategory child = (SubCategory)parent.CreateCategory("B");
-                LibraryModel other = CreateFileLibrary(test, "Other");
-                TreeView tree = Tree(paneCtrl);
-                LibraryTreeNodeBase parentNode = (LibraryTreeNodeBase)FindNode(tree, parent);
-                LibraryTreeNodeBase childNode = (LibraryTreeNodeBase)FindNode(tree, child);
-                LibraryTreeNodeBase otherNode = (LibraryTreeNodeBase)FindLibraryNode(tree, other);
+                LibraryModel other = CreateLibrary(test, "Other");
+                LibraryTreeView tree = Tree(paneCtrl);
+                LibraryTreeNodeBase parentNode = (LibraryTreeNodeBase)tree.Find(parent);
+                LibraryTreeNodeBase childNode = (LibraryTreeNodeBase)tree.Find(child);
+                LibraryTreeNodeBase otherNode = (LibraryTreeNodeBase)tree.Find(other);
                 System.ComponentModel.Design.IServiceContainer services = paneCtrl.ServiceContainer;
                 Func<LibraryClipboardInfo, TreeNode, ILibrary, int, DragDropEffects> effects = (info, node, target, keys) =>
                 {
@@ -431,29 +461,6 @@ namespace Library.Tests
             }
         }
 
-        private static LibraryPaneCtrl PaneCtrl(TestWorkbench test)
-        {
-            return FindPaneCtrl(test.Workbench);
-        }
-
-        private static LibraryPaneCtrl FindPaneCtrl(Control parent)
-        {
-            foreach (Control control in parent.Controls)
-            {
-                LibraryPaneCtrl found = control as LibraryPaneCtrl ?? FindPaneCtrl(control);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
-        }
-
-        private static LibraryPane LibraryPaneOf(TestWorkbench test)
-        {
-            return ((LibraryService)test.Workbench.Context.GetService(typeof(ILibraryService))).GetOrCreatePane();
-        }
-
         private static string[] ItemNames(LibraryModel library, SubCategory category = null)
         {
             List<string> names = new List<string>();
@@ -481,6 +488,19 @@ namespace Library.Tests
             return null;
         }
 
+        /// <summary>Copies a file's content in another program (xclip, with a target type or none) and waits until it owns the system clipboard.</summary>
+        private static void CopyInOtherProgram(string path, string type)
+        {
+            // the copy of the workbench reaches the X server first, so that it does not take the clipboard back later
+            Application.DoEvents();
+            System.Diagnostics.Process.Start("/bin/sh", "-c \"xclip -selection clipboard" + (type == null ? "" : " -t " + type) + " -i '" + path + "' >/dev/null 2>&1\"").WaitForExit();
+            // xclip answers every format, so Mono finds text on the clipboard whatever xclip holds
+            for (int i = 0; i < 100 && !Clipboard.ContainsText(); i++)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+        }
+
         /// <summary>Inserts an object into the editor, selects it with a click and copies it with Edit.Copy.</summary>
         private static HmiObject InsertEditorObject(TestWorkbench test, string name)
         {
@@ -504,8 +524,8 @@ namespace Library.Tests
             ScreenEditor editor = test.Workbench.Editor;
             editor.Focus();
             Point at = index < 0 ? Point.Empty : BoxOf(editor, index);
-            Invoke(editor, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
-            Invoke(editor, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
+            Raise(editor, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
+            Raise(editor, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
         }
 
         private static Point BoxOf(ScreenEditor editor, int index)
@@ -527,54 +547,11 @@ namespace Library.Tests
         private static void RenameInPlace(Control paneCtrl, string text)
         {
             Application.DoEvents();
-            TextBox box = FindVisibleTextBox(paneCtrl);
+            TextBox box = Descendants(paneCtrl).OfType<TextBox>().FirstOrDefault(c => c.Visible && !(c.Parent is TreeView));
             Assert.NotNull(box);
             box.Text = text;
             Tree((LibraryPaneCtrl)paneCtrl).Focus();
             Application.DoEvents();
-        }
-
-        private static TextBox FindVisibleTextBox(Control parent)
-        {
-            foreach (Control control in parent.Controls)
-            {
-                if (control is TextBox && control.Visible && !(control.Parent is TreeView))
-                {
-                    return (TextBox)control;
-                }
-                TextBox found = FindVisibleTextBox(control);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
-        }
-
-        /// <summary>Runs the action on the next modal form that shows.</summary>
-        private static void WhenDialogShows(Action<Form> action)
-        {
-            HashSet<Form> open = new HashSet<Form>();
-            foreach (Form form in Application.OpenForms)
-            {
-                open.Add(form);
-            }
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms)
-                {
-                    if (!open.Contains(form) && form.Visible)
-                    {
-                        timer.Stop();
-                        timer.Dispose();
-                        action(form);
-                        return;
-                    }
-                }
-            };
-            timer.Start();
         }
 
         private static Form FindForm(string name)
@@ -604,7 +581,7 @@ namespace Library.Tests
             try
             {
                 Assert.Equal(modifiers, Control.ModifierKeys);
-                Invoke(tree, "OnDoubleClick", EventArgs.Empty);
+                Raise(tree, "OnDoubleClick", EventArgs.Empty);
             }
             finally
             {
@@ -638,7 +615,7 @@ namespace Library.Tests
             source.EnsureVisible();
             Application.DoEvents();
             Point start = Center(source);
-            Invoke(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, start.X, start.Y, 0));
+            Raise(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, start.X, start.Y, 0));
             IDataObject data = paneCtrl.GetClipboardDataCopy(null, ((SubcategoryTreeNode)source).SubCategory, ((LibraryTreeNodeBase)source).FullPathHashCode, true);
             return DropOn(tree, target, data, keyState);
         }
@@ -671,12 +648,12 @@ namespace Library.Tests
             Point point = control.PointToScreen(target != null ? Center(target) : new Point(control.Width / 2, control.Height - 5));
             Cursor.Position = point;
             DragEventArgs args = new DragEventArgs(data, keyState, point.X, point.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
-            Invoke(control, "OnDragEnter", args);
-            Invoke(control, "OnDragOver", args);
-            Invoke(control, "OnDragOver", args);
+            Raise(control, "OnDragEnter", args);
+            Raise(control, "OnDragOver", args);
+            Raise(control, "OnDragOver", args);
             if (args.Effect != DragDropEffects.None)
             {
-                Invoke(control, "OnDragDrop", args);
+                Raise(control, "OnDragDrop", args);
             }
             Application.DoEvents();
             return args.Effect;
@@ -687,26 +664,6 @@ namespace Library.Tests
             return new Point(node.Bounds.Left + node.Bounds.Width / 2, node.Bounds.Top + node.Bounds.Height / 2);
         }
 
-        private static void Invoke(Control control, string method, EventArgs args)
-        {
-            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { args.GetType() }, null).Invoke(control, new object[] { args });
-        }
-
-        private static LibraryModel CreateFileLibrary(TestWorkbench test, string name)
-        {
-            LibraryService service = (LibraryService)test.Workbench.Context.GetService(typeof(ILibraryService));
-            service.CreateNewFileLibrary(service.GetOrCreatePane(), Path.Combine(test.UserDirectory, name + ".wlf"));
-            Application.DoEvents();
-            foreach (LibraryModel library in service.GetOrCreatePane().Libraries)
-            {
-                if (library.DisplayName == name)
-                {
-                    return library;
-                }
-            }
-            return null;
-        }
-
         private static TreeNode ProjectNode(TreeView tree)
         {
             foreach (LibraryTreeNode node in tree.Nodes)
@@ -714,55 +671,6 @@ namespace Library.Tests
                 if (node.Library.LibraryType == LibraryTypes.Internal)
                 {
                     return node;
-                }
-            }
-            return null;
-        }
-
-        private static TreeNode FindLibraryNode(TreeView tree, LibraryModel library)
-        {
-            foreach (LibraryTreeNode node in tree.Nodes)
-            {
-                if (node.Library == library)
-                {
-                    return node;
-                }
-            }
-            return null;
-        }
-
-        private static void EndLabelEdit(TreeView tree, TreeNode node, string text)
-        {
-            Assert.True(node.IsEditing, "editing " + node.Text);
-            foreach (Control control in tree.Controls)
-            {
-                if (control is TextBox && control.Visible)
-                {
-                    control.Text = text;
-                }
-            }
-            node.EndEdit(false);
-            Application.DoEvents();
-        }
-
-        private static TreeNode FindNode(TreeView tree, SubCategory category)
-        {
-            return FindNode(tree.Nodes, category);
-        }
-
-        private static TreeNode FindNode(TreeNodeCollection nodes, SubCategory category)
-        {
-            foreach (TreeNode node in nodes)
-            {
-                SubcategoryTreeNode categoryNode = node as SubcategoryTreeNode;
-                if (categoryNode != null && categoryNode.SubCategory == category)
-                {
-                    return node;
-                }
-                TreeNode found = FindNode(node.Nodes, category);
-                if (found != null)
-                {
-                    return found;
                 }
             }
             return null;
@@ -789,11 +697,6 @@ namespace Library.Tests
                 names.Add(category.Name);
             }
             return names.ToArray();
-        }
-
-        private static TreeView Tree(LibraryPaneCtrl paneCtrl)
-        {
-            return (TreeView)paneCtrl.Controls.Find("treeSubCategories", true)[0];
         }
 
         private static object First(ICollection collection)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Drawing;
@@ -16,47 +15,12 @@ using Siemens.Welrator.Hmi.Utah.Framework;
 using Siemens.Welrator.Hmi.Utah.Framework.Resources;
 using Siemens.Welrator.Hmi.Utah.Library;
 using Xunit;
+using static Library.Tests.TestWorkbench;
 
 namespace Library.Tests
 {
-    public class LibraryPaneTests : IDisposable
+    public class LibraryPaneTests
     {
-        private readonly System.Windows.Forms.Timer safety = new System.Windows.Forms.Timer();
-
-        /// <summary>
-        /// Answers dialogs no step of a test expects (e.g. the exit check when a test fails with
-        /// modified libraries): "Discard All" for the exit check, Cancel for any other.
-        /// </summary>
-        public LibraryPaneTests()
-        {
-            safety.Interval = 200;
-            safety.Tick += (sender, e) =>
-            {
-                if (ModalDriver.Running)
-                {
-                    return;
-                }
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
-                {
-                    if (form is CloseAndSaveDlg)
-                    {
-                        Click(form, "buttonDiscard");
-                    }
-                    else
-                    {
-                        form.DialogResult = DialogResult.Cancel;
-                    }
-                }
-            };
-            safety.Start();
-        }
-
-        public void Dispose()
-        {
-            safety.Stop();
-            safety.Dispose();
-        }
-
         #region Jobs
 
         [Fact]
@@ -79,7 +43,7 @@ namespace Library.Tests
 
                 LibraryTreeView tree = Tree(ctrl);
                 LibraryTreeNode libraryNode = (LibraryTreeNode)tree.Find(library);
-                LibraryTreeNode fixedNode = (LibraryTreeNode)tree.Find(Service(test).GetOrCreatePane().Libraries.Cast<Siemens.Welrator.Hmi.Utah.Library.Library>().First(l => l.DisplayName == "Fixed"));
+                LibraryTreeNode fixedNode = (LibraryTreeNode)tree.Find(LibraryPaneOf(test).Libraries.Cast<Siemens.Welrator.Hmi.Utah.Library.Library>().First(l => l.DisplayName == "Fixed"));
                 Assert.True(fixedNode.NodeFont != null && fixedNode.NodeFont.Italic);
                 Assert.False(libraryNode.NodeFont != null && libraryNode.NodeFont.Italic);
                 TreeNode categoryNode = tree.Find(category);
@@ -87,14 +51,14 @@ namespace Library.Tests
                 Assert.Same(categoryNode, tree.Find(nested).Parent);
 
                 tree.SelectedNode = libraryNode;
-                Assert.Equal(0, Service(test).GetOrCreatePane().ItemCount);
+                Assert.Equal(0, LibraryPaneOf(test).ItemCount);
                 string emptyLibrary = ctrl.GetNoItemsString();
                 tree.SelectedNode = tree.Find(nested);
                 string emptyCategory = ctrl.GetNoItemsString();
                 Assert.Equal(3, new[] { noLibrary, emptyLibrary, emptyCategory }.Distinct().Count());
 
                 tree.SelectedNode = categoryNode;
-                LibraryPaneItem item = (LibraryPaneItem)Service(test).GetOrCreatePane().Items.Cast<object>().Single();
+                LibraryPaneItem item = (LibraryPaneItem)LibraryPaneOf(test).Items.Cast<object>().Single();
                 Assert.Equal("Start button", item.DisplayName);
 
                 bool bigIcons = ctrl.BigIcons;
@@ -115,8 +79,8 @@ namespace Library.Tests
                 Directory.CreateDirectory(Service(test).MyLibrariesPath);
                 File.WriteAllText(Path.Combine(Service(test).MyLibrariesPath, "NewLibrary.wlf"), "<Library/>");
                 string proposed = null;
-                ModalDriver.Run(() => Assert.True(test.Command("LibCMD.NewLibrary")),
-                    form => { proposed = FileControl(form).FileName; return Accept(form); });
+                Dialogs(() => Assert.True(test.Command("LibCMD.NewLibrary")),
+                    form => { proposed = FileControl(form).FileName; Accept(form); });
 
                 Assert.NotEqual("NewLibrary.wlf", proposed);
                 string file = Path.Combine(Service(test).MyLibrariesPath, proposed);
@@ -124,6 +88,12 @@ namespace Library.Tests
                 Siemens.Welrator.Hmi.Utah.Library.Library library = Find(test, Path.GetFileNameWithoutExtension(proposed));
                 Assert.Equal(LibraryStates.Open, library.State);
                 Assert.Equal(LibraryTypes.File, library.LibraryType);
+
+                // The next dialog starts in the folder of the new file.
+                string next = null;
+                Dialogs(() => Assert.True(test.Command("LibCMD.NewLibrary")),
+                    form => { FileControl(form).FileName = "Next"; next = FileControl(form).SelectedFile; form.DialogResult = DialogResult.Cancel; });
+                Assert.Equal(Path.Combine(Service(test).MyLibrariesPath, "Next"), next);
             }
         }
 
@@ -133,8 +103,8 @@ namespace Library.Tests
             using (TestWorkbench test = Open())
             {
                 string file = SavedLibraryWithContent(test, "Opened");
-                ModalDriver.Run(() => Assert.True(test.Command("LibCMD.OpenLibrary")),
-                    form => { FileControl(form).FileName = file; return Accept(form); });
+                Dialogs(() => Assert.True(test.Command("LibCMD.OpenLibrary")),
+                    form => { FileControl(form).FileName = file; Accept(form); });
                 AssertContent(Find(test, "Opened"));
 
                 Find(test, "Opened").Close();
@@ -215,8 +185,8 @@ namespace Library.Tests
                 Select(test, library);
 
                 string proposed = null;
-                ModalDriver.Run(() => Assert.True(test.Command("LibCMD.SaveAsVersionLibrary")),
-                    form => { proposed = FileControl(form).FileName; return Accept(form); });
+                Dialogs(() => Assert.True(test.Command("LibCMD.SaveAsVersionLibrary")),
+                    form => { proposed = FileControl(form).FileName; Accept(form); });
                 Assert.Equal("Versioned_2007.wlf", proposed);
                 string exported = Path.Combine(Service(test).MyLibrariesPath, proposed);
                 Assert.Equal("1.1.0", ReadVersion(exported));
@@ -266,14 +236,14 @@ namespace Library.Tests
             {
                 Siemens.Welrator.Hmi.Utah.Library.Library first = CreateLibrary(test, "First");
                 Siemens.Welrator.Hmi.Utah.Library.Library second = CreateLibrary(test, "Second");
-                Service(test).CreateNewProjectLibrary(Service(test).GetOrCreatePane());
+                Service(test).CreateNewProjectLibrary(LibraryPaneOf(test));
                 Service(test).GetProjectLibrary().CreateCategory("Inside", null);
                 AddItem(test, first, null, "One");
                 AddItem(test, second, null, "Two");
 
                 List<string> listed = new List<string>();
                 bool closed = true;
-                ModalDriver.Run(() => closed = test.Close(), form =>
+                Dialogs(() => closed = test.Close(), form =>
                 {
                     CloseAndSaveDlg dialog = (CloseAndSaveDlg)form;
                     foreach (object entry in dialog.ListBox.Items)
@@ -282,16 +252,15 @@ namespace Library.Tests
                     }
                     Assert.Equal(2, dialog.ListBox.CheckedItems.Count);
                     dialog.Close();
-                    return true;
                 });
                 Assert.False(closed);
                 Assert.Equal(new[] { "First", "Second" }, listed.OrderBy(s => s).ToArray());
 
-                ModalDriver.Run(() => closed = test.Close(), form =>
+                Dialogs(() => closed = test.Close(), form =>
                 {
                     CloseAndSaveDlg dialog = (CloseAndSaveDlg)form;
                     dialog.ListBox.SetItemChecked(IndexOf(dialog, "Second"), false);
-                    return Click(form, "buttonYes");
+                    Find<Button>(form, "buttonYes").PerformClick();
                 });
                 Assert.True(closed);
                 Assert.Equal(1, Reopen(test, first.PathName).GetItemCount(true));
@@ -299,7 +268,7 @@ namespace Library.Tests
                 Assert.Equal(0, Find(test, "Second").GetItemCount(true));
 
                 AddItem(test, Find(test, "First"), null, "Discarded");
-                ModalDriver.Run(() => closed = test.Close(), form => Click(form, "buttonDiscard"));
+                Dialogs(() => closed = test.Close(), form => Find<Button>(form, "buttonDiscard").PerformClick());
                 Assert.True(closed);
                 Assert.Equal(1, Reopen(test, first.PathName).GetItemCount(true));
             }
@@ -315,7 +284,15 @@ namespace Library.Tests
                 library.Save();
                 string folder = Service(test).MyLibrariesPath;
 
-                EditLabel(test, Tree(PaneCtrl(test)).Find(library), "After");
+                TreeNode node = Tree(PaneCtrl(test)).Find(library);
+                node.TreeView.SelectedNode = node;
+                node.BeginEdit();
+                Application.DoEvents();
+                EndLabelEdit(node.TreeView, node, "");
+                Assert.Equal("Before", node.Text);
+                node.BeginEdit();
+                Application.DoEvents();
+                EndLabelEdit(node.TreeView, node, "After");
 
                 Assert.False(File.Exists(Path.Combine(folder, "Before.wlf")));
                 Assert.False(File.Exists(Path.Combine(folder, "Before_log.LDF")));
@@ -333,7 +310,7 @@ namespace Library.Tests
             using (TestWorkbench test = Open())
             {
                 Siemens.Welrator.Hmi.Utah.Library.Library first = CreateLibrary(test, "First");
-                Service(test).CreateNewProjectLibrary(Service(test).GetOrCreatePane());
+                Service(test).CreateNewProjectLibrary(LibraryPaneOf(test));
                 HmiContext project = (HmiContext)test.Workbench.Context;
                 HmiObject settings = project.CreateObject(TypeResolver.TextHmiUiLanguageSettings, HmiObjectHandle.Empty, "Languages");
 
@@ -347,11 +324,30 @@ namespace Library.Tests
                 {
                     Thread.CurrentThread.CurrentUICulture = old;
                 }
-                foreach (Siemens.Welrator.Hmi.Utah.Library.Library library in Service(test).GetOrCreatePane().Libraries)
+                foreach (Siemens.Welrator.Hmi.Utah.Library.Library library in LibraryPaneOf(test).Libraries)
                 {
                     Assert.Equal("de-DE", library.Culture);
                 }
                 Assert.Equal("First", Tree(PaneCtrl(test)).Find(first).Text);
+            }
+        }
+
+        [Fact]
+        public void AfterAResortAClickHitsTheLibraryPaintedThere()
+        {
+            using (TestWorkbench test = Open())
+            {
+                foreach (string name in new[] { "Zeta", "Other", "Alpha" })
+                {
+                    CreateLibrary(test, name);
+                }
+                Application.DoEvents();
+                LibraryTreeView tree = Tree(PaneCtrl(test));
+                Assert.Equal("Alpha", tree.Nodes[0].Text);
+                foreach (TreeNode node in tree.Nodes)
+                {
+                    Assert.Same(node, tree.GetNodeAt(node.Bounds.X + 1, node.Bounds.Y + 1));
+                }
             }
         }
 
@@ -367,7 +363,7 @@ namespace Library.Tests
                 Assert.Equal("Save:False SaveAll:False SaveAsVersion:False New:True Open:True",
                     string.Join(" ", new[] { "Save", "SaveAll", "SaveAsVersion", "New", "Open" }.Select(b => b + ":" + ToolbarUpdate(test, b).Enabled)));
 
-                Service(test).CreateNewProjectLibrary(Service(test).GetOrCreatePane());
+                Service(test).CreateNewProjectLibrary(LibraryPaneOf(test));
                 Service(test).GetProjectLibrary().CreateCategory("Changed", null);
                 Select(test, Service(test).GetProjectLibrary());
                 Assert.False(ToolbarUpdate(test, "Save").Enabled);
@@ -412,19 +408,19 @@ namespace Library.Tests
                 File.WriteAllText(Path.Combine(folder, "Taken.wlf"), "<Library/>");
                 string[] refused = { Path.Combine(folder, "Taken"), Path.Combine(folder, "Bad|Name"),
                     Path.Combine(folder, "Missing", "Lib") };
-                ArrayList steps = new ArrayList();
+                List<Action<Form>> steps = new List<Action<Form>>();
                 foreach (string name in refused)
                 {
-                    steps.Add(new Func<Form, bool>(form => { FileControl(form).FileName = name; return Accept(form); }));
+                    steps.Add(form => { FileControl(form).FileName = name; Accept(form); });
                 }
-                steps.Add(new Func<Form, bool>(form => { form.DialogResult = DialogResult.Cancel; return true; }));
-                ModalDriver.Run(() => Assert.True(test.Command("LibCMD.NewLibrary")), (Func<Form, bool>[])steps.ToArray(typeof(Func<Form, bool>)));
+                steps.Add(form => form.DialogResult = DialogResult.Cancel);
+                Dialogs(() => Assert.True(test.Command("LibCMD.NewLibrary")), steps.ToArray());
 
                 ResourceManagerTexts texts = new ResourceManagerTexts();
                 Assert.Equal(new[] { texts["Error_FileExists"], texts["Error_FileNameInvalid"], texts["Error_DirNotExists"] },
                     answers.Messages.ToArray());
                 Assert.Equal(new[] { "Taken.wlf" }, Directory.GetFiles(folder).Select(Path.GetFileName).ToArray());
-                Assert.Empty(Service(test).GetOrCreatePane().Libraries);
+                Assert.Empty(LibraryPaneOf(test).Libraries);
             }
         }
 
@@ -438,43 +434,6 @@ namespace Library.Tests
             TestWorkbench test = new TestWorkbench();
             test.Expand("Library");
             return test;
-        }
-
-        private static LibraryService Service(TestWorkbench test)
-        {
-            return (LibraryService)test.Workbench.Context.GetService(typeof(ILibraryService));
-        }
-
-        private static LibraryPaneCtrl PaneCtrl(TestWorkbench test)
-        {
-            return (LibraryPaneCtrl)((IPaneContainerManager)test.Toolbox).GetContentControl("Library");
-        }
-
-        private static LibraryTreeView Tree(LibraryPaneCtrl ctrl)
-        {
-            return (LibraryTreeView)ctrl.Controls.Find("treeSubCategories", true).FirstOrDefault()
-                ?? (LibraryTreeView)typeof(LibraryPaneCtrl).GetField("treeSubCategories", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ctrl);
-        }
-
-        private static Siemens.Welrator.Hmi.Utah.Library.Library CreateLibrary(TestWorkbench test, string name)
-        {
-            LibraryService service = Service(test);
-            Directory.CreateDirectory(service.MyLibrariesPath);
-            service.CreateNewFileLibrary(service.GetOrCreatePane(), Path.Combine(service.MyLibrariesPath, name + ".wlf"));
-            return Find(test, name);
-        }
-
-        private static Siemens.Welrator.Hmi.Utah.Library.Library Find(TestWorkbench test, string name, bool required = true)
-        {
-            foreach (Siemens.Welrator.Hmi.Utah.Library.Library library in Service(test).GetOrCreatePane().Libraries)
-            {
-                if (library.DisplayName == name)
-                {
-                    return library;
-                }
-            }
-            Assert.False(required, "library " + name + " is not open; open: " + string.Join(",", Service(test).GetOrCreatePane().Libraries.Cast<Siemens.Welrator.Hmi.Utah.Library.Library>().Select(l => l.PathName)));
-            return null;
         }
 
         private static Siemens.Welrator.Hmi.Utah.Library.Library Reopen(TestWorkbench test, string file)
@@ -496,7 +455,7 @@ namespace Library.Tests
         {
             LibraryTreeView tree = Tree(PaneCtrl(test));
             tree.SelectedNode = tree.Find(library);
-            Assert.Same(library, Service(test).GetOrCreatePane().SelectedLibrary);
+            Assert.Same(library, LibraryPaneOf(test).SelectedLibrary);
         }
 
         private static string SavedLibraryWithContent(TestWorkbench test, string name)
@@ -527,17 +486,6 @@ namespace Library.Tests
             return document.DocumentElement.GetAttribute("version");
         }
 
-        /// <summary>The state a menu item takes from its update request (Available = visible).</summary>
-        private static ToolStripMenuItem UpdateUI(TestWorkbench test, string commandId)
-        {
-            MenuItemX item = new MenuItemX();
-            item.CommandID = commandId;
-            ToolStripMenuItem shown = item.MenuItem;
-            item.Enabled = false;
-            ((ICommandTarget)test.Toolbox).OnCommand(item, new CommandArgs(commandId + ".UpdateCommandUI", null));
-            return shown;
-        }
-
         /// <summary>The Library pane's toolbar button, after the update request its toolbar sends.</summary>
         private static ToolStripMenuItem ToolbarUpdate(TestWorkbench test, string button)
         {
@@ -563,19 +511,12 @@ namespace Library.Tests
 
         private static OpenDialogControl FileControl(Form form)
         {
-            return (OpenDialogControl)Descendants(form).First(c => c is OpenDialogControl);
+            return Descendants(form).OfType<OpenDialogControl>().First();
         }
 
-        private static bool Accept(Form form)
+        private static void Accept(Form form)
         {
             ((IButtonControl)form.AcceptButton).PerformClick();
-            return true;
-        }
-
-        private static bool Click(Form form, string buttonName)
-        {
-            ((System.Windows.Forms.Button)form.Controls.Find(buttonName, true)[0]).PerformClick();
-            return true;
         }
 
         private static int IndexOf(CloseAndSaveDlg dialog, string name)
@@ -588,96 +529,6 @@ namespace Library.Tests
                 }
             }
             return -1;
-        }
-
-        private static void EditLabel(TestWorkbench test, TreeNode node, string text)
-        {
-            LibraryTreeView tree = (LibraryTreeView)node.TreeView;
-            tree.SelectedNode = node;
-            node.BeginEdit();
-            Application.DoEvents();
-            System.Windows.Forms.TextBox box = (System.Windows.Forms.TextBox)Descendants(tree).First(c => c is System.Windows.Forms.TextBox);
-            box.Text = text;
-            node.EndEdit(false);
-            Application.DoEvents();
-        }
-
-        private static IEnumerable<Control> Descendants(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in Descendants(child))
-                {
-                    yield return grandChild;
-                }
-            }
-        }
-
-        /// <summary>Runs an action that shows modal forms and handles each showing of a form with the next step.</summary>
-        private static class ModalDriver
-        {
-            public static bool Running;
-
-            public static void Run(Action action, params Func<Form, bool>[] steps)
-            {
-                Queue<Func<Form, bool>> queue = new Queue<Func<Form, bool>>(steps);
-                HashSet<Form> known = new HashSet<Form>(Application.OpenForms.Cast<Form>());
-                Exception failure = null;
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-                timer.Interval = 50;
-                timer.Tick += (sender, e) =>
-                {
-                    Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && !known.Contains(f));
-                    if (form == null)
-                    {
-                        return;
-                    }
-                    if (queue.Count == 0)
-                    {
-                        failure = new InvalidOperationException("unexpected dialog " + form.GetType().Name + " " + form.Text);
-                        form.DialogResult = DialogResult.Cancel;
-                        return;
-                    }
-                    known.Add(form);
-                    EventHandler hidden = null;
-                    hidden = (s, a) =>
-                    {
-                        if (!form.Visible)
-                        {
-                            known.Remove(form);
-                            form.VisibleChanged -= hidden;
-                        }
-                    };
-                    form.VisibleChanged += hidden;
-                    try
-                    {
-                        queue.Dequeue()(form);
-                    }
-                    catch (Exception ex)
-                    {
-                        failure = ex;
-                        form.DialogResult = DialogResult.Cancel;
-                    }
-                };
-                timer.Start();
-                Running = true;
-                try
-                {
-                    action();
-                }
-                finally
-                {
-                    Running = false;
-                    timer.Stop();
-                    timer.Dispose();
-                }
-                if (failure != null)
-                {
-                    throw failure;
-                }
-                Assert.Empty(queue);
-            }
         }
 
         /// <summary>The host's message service replaced by one that records the messages and gives a set answer.</summary>

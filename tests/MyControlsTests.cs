@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using Microsoft.Win32;
 using Siemens.Welrator.Hmi.Utah.Library;
 using Xunit;
+using static Library.Tests.TestWorkbench;
 
 namespace Library.Tests
 {
@@ -23,7 +25,7 @@ namespace Library.Tests
                 Guid slider = controls.Register("Sample Slider", "/opt/ocx/b-slider.ocx", "SliderLib.Slider.1", true, false);
                 test.Expand(ToolboxConstants.MyControlsPaneName);
 
-                OnDialog(() => Assert.True(test.Command("LibCMD.ConfigToolbox")), dialog =>
+                Dialogs(() => Assert.True(test.Command("LibCMD.ConfigToolbox")), dialog =>
                 {
                     ListView list = Find<ListView>(dialog, "listViewItems");
                     ListViewItem row = Row(list, gauge);
@@ -50,7 +52,7 @@ namespace Library.Tests
                 Assert.Equal(Sorted(gauge, slider), Sorted(PaneControls(test)));
 
                 test.Expand(ToolboxConstants.MyControlsPaneName);
-                OnDialog(() => ToolbarButton(test, "ID_OCX").PerformClick(), dialog =>
+                Dialogs(() => ToolbarButton(test, "ID_OCX").PerformClick(), dialog =>
                 {
                     ListView list = Find<ListView>(dialog, "listViewItems");
                     Assert.True(Row(list, gauge).Checked);
@@ -109,7 +111,7 @@ namespace Library.Tests
                 try
                 {
                     Control list = FindList(test);
-                    OnDialog(() => Invoke(list, typeof(Control), "OnDoubleClick", EventArgs.Empty), dialog =>
+                    Dialogs(() => Raise(list, "OnDoubleClick", EventArgs.Empty), dialog =>
                     {
                         Assert.Null(Row(Find<ListView>(dialog, "listViewItems"), slider));
                         Find<Button>(dialog, "buttonCancel").PerformClick();
@@ -159,7 +161,7 @@ namespace Library.Tests
                     {
                         SetAppSetting("Toolbox_UseOCXBlackList", settings[i]);
                         bool[] expected = shown[i];
-                        OnDialog(() => test.Command("LibCMD.ConfigToolbox"), dialog =>
+                        Dialogs(() => test.Command("LibCMD.ConfigToolbox"), dialog =>
                         {
                             ListView list = Find<ListView>(dialog, "listViewItems");
                             Assert.Equal(expected, new[] { Row(list, undesired) != null, Row(list, unusable) != null, Row(list, plain) != null });
@@ -186,7 +188,7 @@ namespace Library.Tests
                 test.Expand(ToolboxConstants.MyControlsPaneName);
                 Choose(test, kept);
 
-                OnDialog(() => test.Command("LibCMD.ConfigToolbox"), dialog =>
+                Dialogs(() => test.Command("LibCMD.ConfigToolbox"), dialog =>
                 {
                     ListView list = Find<ListView>(dialog, "listViewItems");
                     Row(list, bare).Checked = true;
@@ -194,7 +196,7 @@ namespace Library.Tests
                 });
                 Assert.Equal(Sorted(kept), Sorted(PaneControls(test)));
 
-                OnDialog(() => test.Command("LibCMD.ConfigToolbox"), dialog =>
+                Dialogs(() => test.Command("LibCMD.ConfigToolbox"), dialog =>
                 {
                     ListView list = Find<ListView>(dialog, "listViewItems");
                     Row(list, bare).Selected = true;
@@ -209,7 +211,7 @@ namespace Library.Tests
                 Assert.Equal(Sorted(kept, bare), Sorted(PaneControls(test)));
                 Assert.Contains("Bare", PaneNames(test));
 
-                OnDialog(() => test.Command("LibCMD.ConfigToolbox"), dialog =>
+                Dialogs(() => test.Command("LibCMD.ConfigToolbox"), dialog =>
                 {
                     ListView list = Find<ListView>(dialog, "listViewItems");
                     Row(list, kept).Checked = false;
@@ -310,57 +312,9 @@ namespace Library.Tests
             }
         }
 
-        /// <summary>Runs open(), which shows the modal dialog; act drives the dialog while it is shown.</summary>
-        private static void OnDialog(Action open, Action<ToolboxConfigDialog> act)
-        {
-            Exception failure = null;
-            bool shown = false;
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms)
-                {
-                    ToolboxConfigDialog dialog = form as ToolboxConfigDialog;
-                    if (dialog != null && dialog.Visible)
-                    {
-                        timer.Stop();
-                        shown = true;
-                        try
-                        {
-                            act(dialog);
-                        }
-                        catch (Exception exception)
-                        {
-                            failure = exception;
-                            dialog.Enabled = true;
-                            dialog.Close();
-                        }
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-            try
-            {
-                open();
-            }
-            finally
-            {
-                timer.Stop();
-                timer.Dispose();
-            }
-            if (failure != null)
-            {
-                throw new Exception("Dialog step failed", failure);
-            }
-            Assert.True(shown, "ToolboxConfigDialog was not shown");
-            Application.DoEvents();
-        }
-
         private static void Choose(TestWorkbench test, params Guid[] controls)
         {
-            OnDialog(() => test.Command("LibCMD.ConfigToolbox"), dialog =>
+            Dialogs(() => test.Command("LibCMD.ConfigToolbox"), dialog =>
             {
                 ListView list = Find<ListView>(dialog, "listViewItems");
                 foreach (Guid guid in controls)
@@ -369,11 +323,6 @@ namespace Library.Tests
                 }
                 Find<Button>(dialog, "buttonOK").PerformClick();
             });
-        }
-
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true)[0];
         }
 
         private static ListViewItem Row(ListView list, Guid guid)
@@ -390,12 +339,7 @@ namespace Library.Tests
 
         private static void ClickColumn(ListView list, int column)
         {
-            Invoke(list, typeof(ListView), "OnColumnClick", new ColumnClickEventArgs(column));
-        }
-
-        private static void Invoke(object target, Type type, string method, EventArgs args)
-        {
-            type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { args });
+            Raise(list, "OnColumnClick", new ColumnClickEventArgs(column));
         }
 
         /// <summary>
@@ -414,38 +358,6 @@ namespace Library.Tests
             }
         }
 
-        private static ToolStripItem ToolbarButton(TestWorkbench test, string id)
-        {
-            foreach (ToolStrip strip in FindAll<ToolStrip>(test.Toolbox))
-            {
-                if (strip.Visible)
-                {
-                    foreach (ToolStripItem item in strip.Items)
-                    {
-                        if (item.Name.EndsWith(id))
-                        {
-                            return item;
-                        }
-                    }
-                }
-            }
-            return null;
-        }
-
-        private static List<T> FindAll<T>(Control parent) where T : Control
-        {
-            List<T> found = new List<T>();
-            foreach (Control child in parent.Controls)
-            {
-                if (child is T)
-                {
-                    found.Add((T)child);
-                }
-                found.AddRange(FindAll<T>(child));
-            }
-            return found;
-        }
-
         private static MyControlsPaneCtrl MyControlsPaneCtrl(TestWorkbench test)
         {
             return (MyControlsPaneCtrl)((IPaneContainerManager)test.Toolbox).GetContentControl(ToolboxConstants.MyControlsPaneName);
@@ -453,7 +365,7 @@ namespace Library.Tests
 
         private static Control FindList(TestWorkbench test)
         {
-            return FindAll<PaneItemListCtrl>(MyControlsPaneCtrl(test))[0];
+            return Descendants(MyControlsPaneCtrl(test)).OfType<PaneItemListCtrl>().First();
         }
 
         private static Pane MyControlsPane(TestWorkbench test)

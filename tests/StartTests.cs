@@ -60,6 +60,13 @@ namespace Library.Tests
                 Assert.Equal("False", test.Toolbox.PCM_GetFrameSettings(true).Settings["ShowText"]);
                 PaneCtrl simpleObjects = (PaneCtrl)((IPaneContainerManager)test.Toolbox).GetContentControl("Simple Objects");
                 Assert.True(simpleObjects.BigIcons);
+
+                Assert.True(test.Command("LibCMD.ToggleBigIcons"));
+                Assert.True(test.Command("LibCMD.ToggleBigIcons"));
+                Assert.True(simpleObjects.BigIcons && simpleObjects.ShowText);
+                Assert.True(test.Close());
+                test.Start();
+                Assert.Equal("True", test.Toolbox.PCM_GetFrameSettings(true).Settings["ShowText"]);
             }
         }
 
@@ -77,6 +84,14 @@ namespace Library.Tests
                 first.Start();
                 Assert.True(first.SnapIn.IsFrameVisible("LibraryFrame"));
                 Assert.Equal("True", first.Toolbox.PCM_GetFrameSettings(true).Settings["BigIcons"]);
+
+                first.Close();
+                File.Delete(Path.Combine(folder, "toolboxUIsettings.xml"));
+                File.WriteAllText(Path.Combine(folder, "toolboxstates.xml"),
+                    "<UISettings><Toolbox><LibraryInToolbox>true</LibraryInToolbox><LargeIcons>true</LargeIcons><ShowText>true</ShowText></Toolbox><Library><LargeIcons>false</LargeIcons><ShowText>true</ShowText></Library></UISettings>");
+                first.Start();
+                Assert.False(first.SnapIn.IsFrameVisible("LibraryFrame"));
+                Assert.False(TestWorkbench.PaneCtrl(first).BigIcons);
             }
         }
 

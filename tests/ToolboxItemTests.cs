@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Linq;
 using IToolboxService = System.Drawing.Design.IToolboxService;
-using System.Reflection;
 using System.Windows.Forms;
 using Siemens.Welrator.Hmi.Utah;
 using Siemens.Welrator.Hmi.Utah.Device;
@@ -12,6 +11,7 @@ using Siemens.Welrator.Hmi.Utah.Common.Services;
 using Siemens.Welrator.Hmi.Utah.Library;
 using Siemens.Welrator.Hmi.Utah.Workbench;
 using Xunit;
+using static Library.Tests.TestWorkbench;
 
 namespace Library.Tests
 {
@@ -33,6 +33,8 @@ namespace Library.Tests
                 Assert.Null(toolbox.GetSelectedToolboxItem());
 
                 ToolStripButton stamping = ToolbarButton(test, "ID_Stamping");
+                Raise(stamping.Owner, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, stamping.Bounds.X + 2, stamping.Bounds.Y + 2, 0));
+                Assert.Equal("Stamping", stamping.ToolTipText);
                 stamping.PerformClick();
                 Assert.True(test.SnapIn.ToolboxService.Stamping);
                 Click(line);
@@ -45,11 +47,18 @@ namespace Library.Tests
                 Assert.Null(toolbox.GetSelectedToolboxItem());
                 stamping.PerformClick();
                 Assert.False(test.SnapIn.ToolboxService.Stamping);
+                test.Expand(ToolboxConstants.ImageFileBrowserPaneName);
+                stamping = ToolbarButton(test, "ID_Stamping");
+                Raise(stamping.Owner, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, stamping.Bounds.X + 2, stamping.Bounds.Y + 2, 0));
+                Assert.Equal("Stamping", stamping.ToolTipText);
+                test.Expand("Simple Objects");
 
                 Pane pane = test.SnapIn.ToolboxService.GetPane("Simple Objects", false);
                 Click(line);
                 Key(line, Keys.Down);
                 Assert.Equal(1, pane.SelectedIndexOfVisible);
+                Key(line.Parent, Keys.Up);
+                Assert.Equal(0, pane.SelectedIndexOfVisible);
                 Key(line, Keys.End);
                 Assert.Equal(pane.GetItemCount(CountArgs.AllItems) - 1, pane.SelectedIndexOfVisible);
                 Key(line, Keys.Home);
@@ -136,25 +145,11 @@ namespace Library.Tests
                 test.Expand("Simple Objects");
                 PaneItemCtrl line = FindItem(test, "Simple Objects", "Line");
                 Click(line);
-                System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
-                closer.Interval = 50;
-                closer.Tick += (sender, e) =>
+                Dialogs(() => Assert.True(test.Command("LibCMD.PreconfigurationEdit")), form =>
                 {
-                    foreach (Form form in Application.OpenForms)
-                    {
-                        PropertyGrid grid = form.Modal ? (PropertyGrid)Find(form, c => c is PropertyGrid) : null;
-                        if (grid != null)
-                        {
-                            closer.Stop();
-                            ((ScreenEditor.ItemDefaults)grid.SelectedObject).Label = "Thick line";
-                            ((Button)form.AcceptButton).PerformClick();
-                            return;
-                        }
-                    }
-                };
-                closer.Start();
-                Assert.True(test.Command("LibCMD.PreconfigurationEdit"));
-                closer.Dispose();
+                    ((ScreenEditor.ItemDefaults)Descendants(form).OfType<PropertyGrid>().First().SelectedObject).Label = "Thick line";
+                    ((Button)form.AcceptButton).PerformClick();
+                });
                 Assert.Equal("Line *", line.DisplayName);
                 Click(line);
                 test.Workbench.Editor.InsertSelectedItem(new Point(10, 10));
@@ -185,42 +180,24 @@ namespace Library.Tests
                 PaneItem line = FindItem(test, "Simple Objects", "Line").Item;
                 string listed = null;
                 string afterEdit = null;
-                int step = 0;
-                System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
-                closer.Interval = 50;
-                closer.Tick += (sender, e) =>
+                Dialogs(() => ToolbarButton(test, "ID_Config").PerformClick(), form =>
                 {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                    System.Windows.Forms.TreeView tree = Descendants((CfgForm)form).OfType<System.Windows.Forms.TreeView>().First();
+                    TreeNode pane = tree.Nodes.Cast<TreeNode>().First(n => n.Text == "Simple Objects");
+                    listed = string.Join(",", pane.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    tree.SelectedNode = pane.Nodes.Cast<TreeNode>().First(n => n.Text == "Line");
+                    // the edit dialog is the next step; the options dialog is read and cancelled once it is closed
+                    form.BeginInvoke((MethodInvoker)delegate
                     {
-                        System.Windows.Forms.TreeView tree = form is CfgForm
-                            ? (System.Windows.Forms.TreeView)Find(form, c => c is System.Windows.Forms.TreeView) : null;
-                        PropertyGrid grid = form.Modal ? (PropertyGrid)Find(form, c => c is PropertyGrid) : null;
-                        if (tree != null && step == 0)
-                        {
-                            step = 1;
-                            TreeNode pane = tree.Nodes.Cast<TreeNode>().First(n => n.Text == "Simple Objects");
-                            listed = string.Join(",", pane.Nodes.Cast<TreeNode>().Select(n => n.Text));
-                            tree.SelectedNode = pane.Nodes.Cast<TreeNode>().First(n => n.Text == "Line");
-                            Button edit = (Button)Find(form, c => c.Name == "buttonEdit");
-                            form.BeginInvoke((MethodInvoker)edit.PerformClick);
-                        }
-                        else if (grid != null && step == 1)
-                        {
-                            step = 2;
-                            ((ScreenEditor.ItemDefaults)grid.SelectedObject).Label = "Thick line";
-                            ((Button)form.AcceptButton).PerformClick();
-                        }
-                        else if (tree != null && step == 2 && Application.OpenForms.Cast<Form>().All(f => !(f.Modal && f != form)))
-                        {
-                            closer.Stop();
-                            afterEdit = tree.SelectedNode.BackColor + " " + line.ToolboxDataItem.IsPredefined;
-                            ((Button)Find(form, c => c.Name == "buttonCancel")).PerformClick();
-                        }
-                    }
-                };
-                closer.Start();
-                ToolbarButton(test, "ID_Config").PerformClick();
-                closer.Dispose();
+                        Find<Button>(form, "buttonEdit").PerformClick();
+                        afterEdit = tree.SelectedNode.BackColor + " " + line.ToolboxDataItem.IsPredefined;
+                        Find<Button>(form, "buttonCancel").PerformClick();
+                    });
+                }, form =>
+                {
+                    ((ScreenEditor.ItemDefaults)Descendants(form).OfType<PropertyGrid>().First().SelectedObject).Label = "Thick line";
+                    ((Button)form.AcceptButton).PerformClick();
+                });
                 Assert.Contains("Line", listed.Split(','));
                 Assert.Equal("Color [LightGray] True", afterEdit);
                 Assert.False(line.ToolboxDataItem.IsPredefined);
@@ -261,6 +238,12 @@ namespace Library.Tests
                 test.Workbench.EventManager.Fire("CultureChanged", test.Workbench, new HmiObjectEventArgs(null));
                 Assert.Equal("Pointer", pointer.ToolTipText);
                 Assert.Equal("Line", line.DisplayName);
+
+                test.Expand("Graphics");
+                test.Workbench.EventManager.Fire("CultureChanged", test.Workbench, new HmiObjectEventArgs(null));
+                Assert.True(test.Close());
+                test.Start();
+                Assert.Equal("Graphics", test.Toolbox.ActivePane);
             }
         }
 
@@ -299,49 +282,7 @@ namespace Library.Tests
         private static PaneItemCtrl FindItem(TestWorkbench test, string paneKey, string displayName)
         {
             Control pane = (Control)((IPaneContainerManager)test.Toolbox).GetContentControl(paneKey);
-            return (PaneItemCtrl)Find(pane, c => c is PaneItemCtrl && c.Visible && ((PaneItemCtrl)c).Item != null
-                && ((PaneItemCtrl)c).Item.DisplayName == displayName);
-        }
-
-        /// <summary>The visible toolbar button of the expanded pane whose name ends with the given id.</summary>
-        private static ToolStripButton ToolbarButton(TestWorkbench test, string id)
-        {
-            Control frame = test.Toolbox.Parent;
-            ToolStripButton found = null;
-            Find(frame, c =>
-            {
-                ToolStrip strip = c as ToolStrip;
-                if (strip != null && strip.Visible)
-                {
-                    foreach (ToolStripItem item in strip.Items)
-                    {
-                        if (item is ToolStripButton && item.Name != null && item.Name.EndsWith(id))
-                        {
-                            found = (ToolStripButton)item;
-                        }
-                    }
-                }
-                return found != null;
-            });
-            Assert.NotNull(found);
-            return found;
-        }
-
-        private static Control Find(Control parent, Predicate<Control> match)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                if (match(child))
-                {
-                    return child;
-                }
-                Control found = Find(child, match);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
+            return Descendants(pane).OfType<PaneItemCtrl>().FirstOrDefault(c => c.Visible && c.Item != null && c.Item.DisplayName == displayName);
         }
 
         private static void Click(PaneItemCtrl itemCtrl)
@@ -352,15 +293,14 @@ namespace Library.Tests
             Application.DoEvents();
         }
 
-        private static void Key(PaneItemCtrl itemCtrl, Keys keys)
+        /// <summary>As the message loop does, a key that the control does not take as input is a dialog key (it moves the focus).</summary>
+        private static void Key(Control control, Keys keys)
         {
-            Raise(itemCtrl, "OnKeyUp", new KeyEventArgs(keys));
-        }
-
-        private static void Raise(Control control, string handler, EventArgs e)
-        {
-            typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null)
-                .Invoke(control, new object[] { e });
+            Message down = Message.Create(control.Handle, 0x100, (IntPtr)(keys & Keys.KeyCode), IntPtr.Zero);
+            if (!control.PreProcessMessage(ref down))
+            {
+                Raise(control, "OnKeyUp", new KeyEventArgs(keys));
+            }
         }
 
         #endregion

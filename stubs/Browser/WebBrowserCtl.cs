@@ -22,7 +22,6 @@ namespace Browser
     {
         private readonly Dictionary<string, HtmlElement> elements = new Dictionary<string, HtmlElement>();
         private readonly System.Windows.Forms.Panel page = new System.Windows.Forms.Panel();
-        private object external;
         private string baseFolder = string.Empty;
         private bool loaded;
 
@@ -56,7 +55,6 @@ namespace Browser
         /// <summary>The object the page's scripts reach as window.external; this stand-in runs no scripts.</summary>
         public void SetExternal(object external)
         {
-            this.external = external;
         }
 
         /// <summary>Loads and shows the XML file (through its stylesheet), then raises DocumentComplete.</summary>

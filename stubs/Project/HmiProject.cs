@@ -9,7 +9,6 @@ namespace Siemens.Welrator.Hmi.Utah.Project
     {
         private readonly HmiContext context;
         private Guid startFolder;
-        private string name = string.Empty;
         private bool regulated;
 
         internal HmiProject(HmiContext context)
@@ -35,11 +34,6 @@ namespace Siemens.Welrator.Hmi.Utah.Project
             get { return context; }
         }
 
-        public string Name
-        {
-            get { return name; }
-        }
-
         /// <summary>A project setting; a change is announced with PropertyName "Regulated".</summary>
         public bool Regulated
         {
@@ -54,16 +48,14 @@ namespace Siemens.Welrator.Hmi.Utah.Project
             }
         }
 
-        internal void Open(Guid startFolder, string name)
+        internal void Open(Guid startFolder)
         {
             this.startFolder = startFolder;
-            this.name = name ?? string.Empty;
         }
 
         internal void Close()
         {
             startFolder = Guid.Empty;
-            name = string.Empty;
         }
     }
 }

@@ -127,11 +127,12 @@ namespace Siemens.Welrator.Hmi.Utah
             }
         }
 
+        /// <summary>True only for a root folder ("C:\", "/"), not for any path below one.</summary>
         public static bool PathIsRooted(string path)
         {
             try
             {
-                return !string.IsNullOrEmpty(path) && Path.IsPathRooted(Normalize(path));
+                return !string.IsNullOrEmpty(path) && Path.GetPathRoot(Normalize(path)) == Normalize(path);
             }
             catch (Exception)
             {
@@ -157,7 +158,7 @@ namespace Siemens.Welrator.Hmi.Utah
                 return false;
             }
             path = path.Trim();
-            return PathIsValid(path) && PathIsRooted(path);
+            return PathIsValid(path) && Path.IsPathRooted(Normalize(path));
         }
 
         /// <summary>

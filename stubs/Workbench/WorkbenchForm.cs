@@ -56,7 +56,7 @@ namespace Siemens.Welrator.Hmi.Utah.Workbench
             context.AddService(typeof(IUndoContextCreateService), new UndoContextCreateService());
             context.AddService(typeof(IFormatterService), new FormatterService());
             context.AddService(typeof(IResourceManager), new HostResourceManager(context));
-            context.OpenProject("Project");
+            context.OpenProject();
 
             ToolStripMenuItem file = MainMenu("File");
             file.DropDownItems.Add("Open project", null, delegate { OpenProject(); });
@@ -145,7 +145,7 @@ namespace Siemens.Welrator.Hmi.Utah.Workbench
         /// <summary>Opens a new project in the context and fires ProjectOpened.</summary>
         public void OpenProject()
         {
-            context.OpenProject("Project");
+            context.OpenProject();
             events.Fire("ProjectOpened", this, new HmiObjectEventArgs(context.Project));
         }
 

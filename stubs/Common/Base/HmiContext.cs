@@ -123,7 +123,7 @@ namespace Siemens.Welrator.Hmi.Utah.Common.Base
         #region project
 
         /// <summary>Opens the project of this context: creates the folders "Library\LibraryLinks\".</summary>
-        public HmiProject OpenProject(string name)
+        public HmiProject OpenProject()
         {
             using (HmiJournal.Suspend())
             {
@@ -131,7 +131,7 @@ namespace Siemens.Welrator.Hmi.Utah.Common.Base
                 CreateFolder(library.Handle, "LibraryLinks", FolderTypes.Standard).SourceHmiType = TypeResolver.LibraryLink;
             }
             HmiProject hmiProject = (HmiProject)project;
-            hmiProject.Open(rootFolder.id, name);
+            hmiProject.Open(rootFolder.id);
             return hmiProject;
         }
 
@@ -166,13 +166,6 @@ namespace Siemens.Welrator.Hmi.Utah.Common.Base
             folder.Name = name;
             folder.FolderType = folderType;
             return (HmiFolder)Add(folder, parent);
-        }
-
-        public HmiLibraryItem CreateLibraryItem(HmiObjectHandle parent, string name)
-        {
-            HmiLibraryItem item = new HmiLibraryItem();
-            item.Name = name;
-            return (HmiLibraryItem)Add(item, parent);
         }
 
         /// <summary>Creates an object of an HMI type (an HmiObject class with a public parameterless constructor).</summary>

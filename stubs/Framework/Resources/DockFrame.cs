@@ -65,12 +65,6 @@ namespace Siemens.Welrator.Hmi.Utah.Framework.Resources
             get { return id; }
         }
 
-        /// <summary>The docked panel (caption bar and view).</summary>
-        public Control Panel
-        {
-            get { return panel; }
-        }
-
         public bool Visible
         {
             get { return visible; }

@@ -14,14 +14,12 @@ namespace Siemens.Welrator.Hmi.Utah.Framework.Resources
     /// </summary>
     public class ToolBarX
     {
-        private readonly WinCCBarManager manager;
         private readonly ToolStrip strip = new ToolStrip();
         private readonly ArrayList items = new ArrayList();
         private Timer updateTimer;
 
         public ToolBarX(WinCCBarManager manager)
         {
-            this.manager = manager;
             strip.Dock = DockStyle.None;
             strip.GripStyle = ToolStripGripStyle.Hidden;
             strip.AutoSize = false;
