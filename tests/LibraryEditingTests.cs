@@ -156,7 +156,7 @@ namespace Library.Tests
                 InsertEditorObject(test, "Module_1");
                 string text = Path.Combine(test.UserDirectory, "text.txt");
                 File.WriteAllText(text, "Hello pump");
-                CopyInOtherProgram(text, null);
+                CopyInOtherProgram(test, text, null);
                 Assert.True(test.Command("Edit.Paste"));
                 Assert.Equal(new[] { "Text_Hello pump" }, ItemNames(library));
             }
@@ -172,7 +172,7 @@ namespace Library.Tests
                 InsertEditorObject(test, "Module_1");
                 string image = Path.Combine(test.UserDirectory, "Valve.png");
                 new Bitmap(40, 30).Save(image, System.Drawing.Imaging.ImageFormat.Png);
-                CopyInOtherProgram(image, "image/png");
+                CopyInOtherProgram(test, image, "image/png");
                 Assert.False(UpdateUI(test, "Edit.Paste").Enabled);
                 test.Command("Edit.Paste");
                 Assert.Empty(ItemNames(library));
@@ -488,12 +488,19 @@ namespace Library.Tests
             return null;
         }
 
-        /// <summary>Copies a file's content in another program (xclip, with a target type or none) and waits until it owns the system clipboard.</summary>
-        private static void CopyInOtherProgram(string path, string type)
+        /// <summary>
+        /// Copies a file's content in another program (xclip in the foreground, with a target type or none), waits until it
+        /// owns the system clipboard and ends it when the workbench is closed, so that no other test meets its content.
+        /// </summary>
+        private static void CopyInOtherProgram(TestWorkbench test, string path, string type)
         {
             // the copy of the workbench reaches the X server first, so that it does not take the clipboard back later
             Application.DoEvents();
-            System.Diagnostics.Process.Start("/bin/sh", "-c \"xclip -selection clipboard" + (type == null ? "" : " -t " + type) + " -i '" + path + "' >/dev/null 2>&1\"").WaitForExit();
+            System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("/bin/sh",
+                "-c \"exec xclip -quiet -selection clipboard" + (type == null ? "" : " -t " + type) + " -i '" + path + "' >/dev/null 2>&1\"");
+            start.UseShellExecute = false;
+            System.Diagnostics.Process xclip = System.Diagnostics.Process.Start(start);
+            test.Workbench.Disposed += delegate { if (!xclip.HasExited) xclip.Kill(); };
             // xclip answers every format, so Mono finds text on the clipboard whatever xclip holds
             for (int i = 0; i < 100 && !Clipboard.ContainsText(); i++)
             {
