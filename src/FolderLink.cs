@@ -98,14 +98,22 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 		}
 
 		/// <summary>
-		/// Child element names are matched case-insensitively and unknown children are skipped; the
-		/// import fails only when no non-empty Path results.
+		/// Child element names are matched case-insensitively and unknown children are skipped; a
+		/// known Type attribute gives the link type; the import fails only when no non-empty Path
+		/// results.
 		/// </summary>
 		public bool ImportFromXml(XmlNode inElement)
 		{
 			if(inElement==null)
 			{
 				return false;
+			}
+
+			FolderLinkTypes type;
+			XmlAttribute typeAttribute=inElement.Attributes==null ? null : inElement.Attributes["Type"];
+			if(typeAttribute!=null && Enum.TryParse(typeAttribute.InnerText,true,out type))
+			{
+				_type=type;
 			}
 
 			string nameLower=null;

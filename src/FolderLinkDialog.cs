@@ -378,8 +378,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 		}
 
 		/// <summary>
-		/// Checks in order: path not empty, name not empty, path format, directory exists; each
-		/// failure selects and focuses the offending box and keeps the dialog open.
+		/// Checks in order: path not empty, name not empty, path format, directory exists and, when
+		/// adding, no user link to it yet; each failure selects and focuses the offending box and
+		/// keeps the dialog open.
 		/// </summary>
 		private bool CreateFolderLink()
 		{
@@ -419,6 +420,13 @@ namespace Siemens.Welrator.Hmi.Utah.Library
          }
 
          if(!FileSystemHelper.DirectoryExists(path))
+         {
+            this.textBoxFolderLinkPath.SelectAll();
+            this.textBoxFolderLinkPath.Focus();
+            return false;
+         }
+
+         if(_mode==FolderLinkDialogModes.Add && !isUnique(path))
          {
             this.textBoxFolderLinkPath.SelectAll();
             this.textBoxFolderLinkPath.Focus();

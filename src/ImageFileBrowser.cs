@@ -436,7 +436,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             }
 
             IMenuItemResource menuItem = sender as IMenuItemResource;
-            if (sender == null)
+            if (menuItem == null)
             {
                 return false;
             }
@@ -1346,7 +1346,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                         else
                         {
                             // Edit or Show with no link node selected returns without showing the
-                            // dialog. The dialog is then never disposed here.
+                            // dialog, which is disposed first.
+                            linkDialog.Dispose();
                             return;
                         }
                         break;
@@ -1571,6 +1572,12 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                         if (icon != null)
                         {
                             bitmap = icon.ToBitmap();
+                            icon.Dispose();
+                        }
+                        else
+                        {
+                            // A missing icon gives a blank image, so no button shows another's icon.
+                            bitmap = new Bitmap(imageList.ImageSize.Width, imageList.ImageSize.Height);
                         }
 
                         if (bitmap != null)

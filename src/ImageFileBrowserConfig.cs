@@ -48,7 +48,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         /// </summary>
         protected override bool MergeConfig(XmlConfig sourceConfig)
         {
-            XmlNode xml_root = this.XmlDocument.DocumentElement;
+            XmlNode xml_root = this.XmlDocument.DocumentElement.SelectSingleNode("FolderLinks");
             XmlNode xml_sourceRoot = sourceConfig.XmlDocument.DocumentElement;
 
             // A source without a FolderLinks element makes this null, and the loop below then
@@ -56,8 +56,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             xml_sourceRoot = xml_sourceRoot.SelectSingleNode("FolderLinks");
             XmlNode xml_currentNode = null;
 
-            // Store a clone of the document element in case of failure
-            XmlNode xml_backup = sourceConfig.XmlDocument.DocumentElement.Clone();
+            // Store a clone of this document element in case of failure
+            XmlNode xml_backup = this.XmlDocument.DocumentElement.Clone();
 
             try
             {
@@ -69,8 +69,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                     XmlAttribute key = xml_currentNode.Attributes["Key"];
                     if (null != key)
                     {
-                        // The lookup runs against the document element itself, so only FolderLink
-                        // nodes directly under the root count as existing matches.
+                        // The lookup runs against this FolderLinks element, so only FolderLink
+                        // nodes directly under it count as existing matches.
                         XmlNode xml_existingNodeMatch = FindFolderLinkByKey(xml_root, key.InnerText);
                         if (xml_existingNodeMatch == null)
                         {
@@ -99,7 +99,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             {
                 ToolboxConstants.LogMessageWarning("Merging of ToolboxItems failed", this, ex);
                 // Restore
-                xml_sourceRoot = xml_backup;
+                this.XmlDocument.ReplaceChild(xml_backup, this.XmlDocument.DocumentElement);
                 return false;
             }
             return true;

@@ -141,6 +141,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             // Reset stops the timer and watcher first, so no pending thumbnail from the previous
             // folder writes into the new list.
             Reset();
+            _path = string.Empty;
 
             if (path == null || path.Length == 0)
             {
@@ -197,14 +198,16 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
                 for (int i = 0; i < _remainingFiles; ++i)
                 {
-                    // CreateListViewItem may drop a file, which would make item positions differ
-                    // from _files positions. CreateThumbnail indexes both with the same _counter.
+                    // CreateListViewItem may drop a file; the kept files move up in _files, so the
+                    // item positions stay the file positions that CreateThumbnail indexes by _counter.
                     listViewItem = CreateListViewItem(_files[i]);
                     if (listViewItem != null)
                     {
                         listViewItems.Add(listViewItem);
+                        _files[listViewItems.Count - 1] = _files[i];
                     }
                 }
+                _remainingFiles = listViewItems.Count;
 
                 int count = listViewItems.Count;
                 if (count > 0)
@@ -597,6 +600,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 if (oldItem != null)
                 {
                     oldItem.Text = newName;
+                    oldItem.SubItems[1].Text = newExtension;
                     oldItem.Tag = newFullPath;
                 }
             }

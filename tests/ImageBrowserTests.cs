@@ -203,6 +203,13 @@ namespace Library.Tests
                 });
                 FolderLinkTreeNode link = Link(Tree(test).Nodes[1], "Photos");
                 Assert.True(link.IsValid);
+                // A second link to the same folder is refused.
+                Dialogs(() => Assert.True(test.Command("LibCMD.AddFolderLink")), form =>
+                {
+                    Assert.False(PressOk((FolderLinkDialog)form, "Again", photos));
+                    form.DialogResult = DialogResult.Cancel;
+                });
+                Assert.Single(Tree(test).Nodes[1].Nodes);
 
                 Tree(test).SelectedNode = link;
                 Assert.True(UpdateUI(test, "LibCMD.EditFolderLink").Enabled);
