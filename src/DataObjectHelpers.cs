@@ -183,9 +183,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                         // check that we don't move the selected categorie into itself:
                         string strCatFullPathTarget = ((LibraryTreeNodeBase)selectedTreeNode).FullPathHashCode;
                         string strCatFullPathDragged = info.CategoryPath;
-                        // Refuses when the dragged category path occurs anywhere inside the target
-                        // path. Example: dragging "A\B" onto "A\B" or onto "A\B\C" returns None.
-                        if (strCatFullPathTarget.IndexOf(strCatFullPathDragged, 0) >= 0)
+                        // Refuses when the target path starts with the dragged category path.
+                        // Example: dragging "A\B\" onto "A\B\" or onto "A\B\C\" returns None.
+                        if (strCatFullPathTarget.StartsWith(strCatFullPathDragged, StringComparison.Ordinal))
                         {
                             // can't move a category into itself !
                             return dragDropEffect;
@@ -198,9 +198,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                         if (arrDragged.Length - arrTarget.Length == 1)
                         {
                             bool bIsSameLeaf = true;
-                            // Compares every target segment except the target's last one with the
-                            // dragged path. Example: target "A\X" (2 parts) and dragged "A\B\C" (3
-                            // parts) compare only "A", so the case counts as the same leaf.
+                            // Compares every target segment except the target's last one, the empty
+                            // part after its closing "\", with the dragged path. Example: target
+                            // "A\B\" and dragged "A\B\C\" is the same leaf, target "A\X\" is not.
                             for (int i = 0; i < arrTarget.Length - 1; i++)
                             {
                                 if (!arrTarget[i].Equals(arrDragged[i]))

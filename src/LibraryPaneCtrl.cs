@@ -2025,8 +2025,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             string oldPathName = ((Library)library).LibraryLink.PathName;
 
             // The library must be closed before its files are moved, because File.Move fails on
-            // files that are still held open. If either move throws, the method returns without
-            // reopening the library and without restoring the cursor.
+            // files that are still held open. If either move throws, the error is logged and the
+            // library is reopened where its file lies.
             library.Close();
             try
             {
@@ -2044,9 +2044,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
                 File.Move(oldLogFileName, newLogFileName);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                return;
+                LibraryConstants.LogMessageWarning("LibraryPaneCtrl.RenameLibrary : " + oldPathName, this, e);
+                newPathName = FileSystemHelper.FileExists(newPathName) ? newPathName : oldPathName;
             }
 
             if (LibraryService != null)
@@ -2670,11 +2671,12 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                         // Clipboard format 14 is the Win32 enhanced metafile format
                         // (CF_ENHMETAFILE). The clipboard must stay open until the handle has been
                         // wrapped in a Metafile, and it is closed on every path once it was
-                        // opened.
+                        // opened. The handle stays the clipboard's, so the Metafile must not
+                        // delete it.
                         enh = LibraryPaneCtrl.GetClipboardData(14);
                         if (enh != IntPtr.Zero)
                         {
-                            metafile = new Metafile(enh, true);
+                            metafile = new Metafile(enh, false);
                         }
                         LibraryPaneCtrl.CloseClipboard(this.Handle);
                     }
@@ -2705,6 +2707,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 {
                     toolboxDataItem = new ToolboxDataItem("NewItem");
                     toolboxDataItem.LargeImage = metafile.GetThumbnailImage(48, 48, null, new IntPtr());
+                    metafile.Dispose();
                     toolboxDataItem.DisplayName = this._defaultPicture;
                     // set the clipboard data object as user data
                     toolboxDataItem.DataDescription = ToolboxDataItem.CloneDataObject(dataObject);

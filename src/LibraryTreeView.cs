@@ -262,8 +262,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 						SelectedImageIndex = 5;
                         break;
 					case LibraryStates.ConversionFailed:
-						ImageIndex = 6;
-						SelectedImageIndex = 6;
+						ImageIndex = 7;
+						SelectedImageIndex = 7;
                         break;
 					default:
 					    ImageIndex = 4;
@@ -273,7 +273,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			}
 			else
 			{
-				// A node without a library gets the conversion-failed image, index 6.
+				// A node without a library gets the unknown-library image, index 6.
 				ImageIndex = 6;
 				SelectedImageIndex = 6;
 			}
@@ -490,7 +490,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			/* TreeNode above of the new category */
 			TreeNode previousNode = null;
 			if (topLibCategory != null)
-				previousNode = this.Find(topLibCategory.Name);
+				previousNode = this.Find(topLibCategory);
 			#endregion
 
 			// Inserting after previousNode keeps the new category directly below the one it was
@@ -1186,7 +1186,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 // A node that is not renameable has its edit cancelled at once. _renamedNode
                 // records it so OnLostFocus can end any edit that is still pending.
                 _renamedNode = ltnb;
-                ltnb.EndEdit(true);
+                e.CancelEdit = true;
             }
             base.OnBeforeLabelEdit(e);
 		}

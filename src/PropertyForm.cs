@@ -112,6 +112,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 		/// </summary>
 		private void OnDocumentComplete(object sender, DocumentCompleteEventArgs e)
 		{
+			// Each load brings a new document, so the wrapper of the previous one is dropped.
+			myDocument = null;
 			MyDocument.HookEvent("ok", "onclick", new Browser.HtmlEvent(OnClickOK));
 			MyDocument.HookEvent("close", "onclick", new Browser.HtmlEvent(OnClickClose));
 		}

@@ -301,6 +301,21 @@ namespace Library.Tests
                 Assert.Equal(1, renamed.GetSubCategoryCount(false));
                 Assert.Null(Find(test, "Before", false));
                 Assert.NotNull(Tree(PaneCtrl(test)).Find(renamed));
+
+                // a read-only library is not renamed: its label edit does not start
+                File.SetAttributes(renamed.PathName, FileAttributes.ReadOnly);
+                try
+                {
+                    node = Tree(PaneCtrl(test)).Find(renamed);
+                    node.TreeView.SelectedNode = node;
+                    node.BeginEdit();
+                    Application.DoEvents();
+                    Assert.False(node.IsEditing);
+                }
+                finally
+                {
+                    File.SetAttributes(renamed.PathName, FileAttributes.Normal);
+                }
             }
         }
 
