@@ -1399,8 +1399,11 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					configDlg.Dispose();
 				}
 			}
-			catch
+			catch(Exception e)
 			{
+				IUIErrorService errorService = this.Context != null ? this.Context.GetService(typeof(IUIErrorService)) as IUIErrorService : null;
+				if (errorService != null)
+					errorService.DisplayErrorMessage(null, System.Windows.Forms.MessageBoxButtons.OK, UIErrorServiceLevel.Error, "Toolbox", e.Message);
 			}
 			// The active item is reset even if the dialog failed.
 			ResetActiveItem();

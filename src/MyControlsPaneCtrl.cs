@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.ComponentModel.Design;
 
 using Siemens.Welrator.Hmi.Utah.Common;
+using Siemens.Welrator.Hmi.Utah.Common.Services;
 using Siemens.Welrator.Hmi.Utah.Framework;
 using Siemens.Welrator.Hmi.Utah.Framework.Resources;
 using Siemens.Welrator.Hmi.Utah.Common.UI.Controls;
@@ -301,8 +302,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         /// </summary>
         private void OnCommand_ConfigureToolbox(bool dumpControls)
         {
-            // Any failure while building or showing the dialog is ignored, and the selection is
-            // still reset afterwards.
+            // Any failure while building or showing the dialog is shown to the user, and the
+            // selection is still reset afterwards.
             try
             {
                 IToolboxDataItemCreator itemCreator = this.ActualIToolboxDataItemCreator;
@@ -316,7 +317,12 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                     configDialog.Dispose();
                 }
             }
-            catch(Exception) { }
+            catch(Exception e)
+            {
+                IUIErrorService errorService = serviceContainer != null ? serviceContainer.GetService(typeof(IUIErrorService)) as IUIErrorService : null;
+                if (errorService != null)
+                    errorService.DisplayErrorMessage(this, MessageBoxButtons.OK, UIErrorServiceLevel.Error, this.pane.DisplayName, e.Message);
+            }
 
             // The selection is cleared after the dialog closes because the set of items may have
             // changed.

@@ -283,7 +283,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             PaneItemCtrl paneItemCtrl = o as PaneItemCtrl;
             if (paneItemCtrl == null || paneItemCtrl.Item == null)
             {
-                return true;
+                return false;
             }
             return true;
         }

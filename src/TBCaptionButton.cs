@@ -114,8 +114,6 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             if (!paneActive)
             {
                 g.DrawLine(bottomBorderPen, r.Right, r.Bottom, r.Left + 1, r.Bottom);
-                // When paneActive is true this pen is never disposed here.
-                bottomBorderPen.Dispose();
             }
             else
             {
@@ -127,6 +125,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                     backPen.Dispose();
                 }
             }
+            bottomBorderPen.Dispose();
         }
 
         /// <summary>

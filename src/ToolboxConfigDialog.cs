@@ -251,14 +251,15 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				return;
 			}
 
-			// The tag is the GUID key into _hashtableItems. The two flags are kept opposite, so
-			// that the OK handler knows whether this control is to be added or removed.
+			// The tag is the GUID key into _hashtableItems. The two flags tell the OK handler
+			// whether this control is to be added or removed; one already in the toolbox is never
+			// added again.
 			if ( tag != String.Empty && _hashtableItems != null && _hashtableItems.ContainsKey( tag ) )
 			{
 				AxItem item = _hashtableItems[ tag ] as AxItem;
 				if ( e.CurrentValue == CheckState.Unchecked )
 				{
-					item.HasToBeAdded = true;
+					item.HasToBeAdded = !item.AlreadyInToolbox;
 					item.HasToBeRemoved = false;
 					e.NewValue = CheckState.Checked;
 				}

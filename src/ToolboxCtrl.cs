@@ -1777,6 +1777,11 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				{
 					this.barManager.Bars.RemoveAt(toolbarIndex);
 				}
+				ImageList imageList = _imageList[key] as ImageList;
+				if (imageList != null)
+				{
+					imageList.Dispose();
+				}
 				_imageList.Remove(key);
 				_toolbars.Remove(key);
 				ToolbarCtrl.Dispose();

@@ -110,6 +110,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library {
                     if (components != null) {
                         components.Dispose();
                     }//if
+                    smallImages.Dispose();
 
                     // Handlers are detached before saving so that no tree events reach this page
                     // while it is being torn down.
@@ -375,6 +376,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library {
                 sf.LineAlignment = StringAlignment.Center;
 
                 g.DrawString("P", Font, Brushes.DarkBlue, new RectangleF(0, 0, 16, 16), sf);
+                sf.Dispose();
+                g.Dispose();
             }//if
             smallImages.Images.Add(smallImage);
 
@@ -506,6 +509,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library {
                 // The first top-level node is a pane node that is never coloured, so its BackColor
                 // serves as the plain colour. This requires the tree to contain at least one node.
                 treeNode.BackColor = treeViewItems.Nodes[0].BackColor;
+                if (treeNode.Text.EndsWith(" *")) {
+                    treeNode.Text = treeNode.Text.Substring(0, treeNode.Text.Length - 2);
+                }
                 --_preconfiguredItems;
             }
 
@@ -618,13 +624,15 @@ namespace Siemens.Welrator.Hmi.Utah.Library {
                 ToolboxTreeNodeData treeData = selectedNode.Tag as ToolboxTreeNodeData;
                 if (treeData != null) {
 
-                    // Whether the item counts as preconfigured is read again after the edit.
-                    // Editing an already coloured item increments the count a second time.
+                    // Whether the item counts as preconfigured is read again after the edit. An
+                    // already coloured item is counted only once.
                     _snapin.OnPreconfigurationEdit(treeData.ToolboxDataItem);
 
                     if(treeData.IsPreconfigured) {
+                        if (selectedNode.BackColor != _preconfiguredItemColor) {
+                            ++_preconfiguredItems;
+                        }
                         selectedNode.BackColor = _preconfiguredItemColor;
-                        ++_preconfiguredItems;
                         _isModified = true;
                         this.buttonResetSelection.Enabled = true;
                     }
