@@ -126,11 +126,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             FrameSetting frameSetting = null;
             foreach (XmlNode xmlnode in inNode.ChildNodes)
             {
-                // A non-element child casts to null and yields a frame with a null name, which
-                // makes Add throw ArgumentNullException; two frames with the same Name make Add
-                // throw ArgumentException.
+                // A non-element child casts to null and yields a frame with a null name, which is
+                // skipped; two frames with the same Name make Add throw ArgumentException.
                 frameSetting = new FrameSetting(xmlnode as XmlElement);
-                if (frameSetting != null)
+                if (frameSetting.Name != null)
                 {
                     _hashTableFrames.Add(frameSetting.Name, frameSetting);
                 }
@@ -314,10 +313,11 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             if (SettingsNode != null && SettingsNode.HasChildNodes)
             {
                 _nameValueCollection = new NameValueCollection(SettingsNode.ChildNodes.Count);
-                // Casting to XmlElement throws if Settings contains a comment or text node.
-                foreach (XmlElement fSettingS in SettingsNode.ChildNodes)
+                // A comment or text node in Settings is skipped.
+                foreach (XmlNode settingNode in SettingsNode.ChildNodes)
                 {
-                    if (fSettingS.Name == "Setting")
+                    XmlElement fSettingS = settingNode as XmlElement;
+                    if (fSettingS != null && fSettingS.Name == "Setting")
                     {
                         string name = fSettingS.GetAttribute("Name");
                         // The value is kept as raw inner XML, so markup inside a setting is kept

@@ -65,9 +65,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				{
 					this.Text = value.DefaultName;					
 				}
-				// The rename subscription is moved only when the previous item is a
+				// The rename subscription is moved only when the previous or the new item is a
 				// LibraryPaneItem; otherwise the item is replaced without touching handlers.
-				if ( this.item is LibraryPaneItem )
+				if ( this.item is LibraryPaneItem || value is LibraryPaneItem )
 				{
 					// must not execute this code for TLI LibraryPaneItemCtrl,
 					// because an exception will be thrown in the event handler

@@ -245,11 +245,11 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				case(Keys.Right):
 					if(BigIcons==false)
 						return;
-					// Right moves only inside the same row. With 4 per row, index 3 gives rows 1
-					// and 0, so the selection stays put.
+					// Right moves only inside the same row and not past the last item. With 4 per
+					// row, index 3 gives rows 1 and 0, so the selection stays put.
 					int row=(oldIndex + 1) / ItemControlsPerRow;
 					int old=oldIndex / ItemControlsPerRow;
-					if(old == row)
+					if(old == row && oldIndex + 1 < _pane.GetItemCount(CountArgs.AllItems))
 						newIndex=oldIndex + 1;
 					break;
 				case(Keys.Left):

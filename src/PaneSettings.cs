@@ -58,11 +58,11 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 // get settings
                 string name;
                 string innerXml;
-                // Casting to XmlElement throws if the control element contains a comment or text
-                // node.
-                foreach (XmlElement fSettingS in xmlNode.ChildNodes)
+                // A comment or text node in the control element is skipped.
+                foreach (XmlNode settingNode in xmlNode.ChildNodes)
                 {
-                    if (fSettingS.Name == "Setting")
+                    XmlElement fSettingS = settingNode as XmlElement;
+                    if (fSettingS != null && fSettingS.Name == "Setting")
                     {
                         name = fSettingS.GetAttribute("Name");
                         innerXml = fSettingS.InnerXml;

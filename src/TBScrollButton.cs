@@ -34,7 +34,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         /// <summary>
         /// System.Timers.Timer raises Elapsed on a thread-pool thread, so DoScroll handlers fired
-        /// from a timer run off the UI thread.
+        /// from the repeating timer run off the UI thread; the initial timer ticks on the UI thread.
         /// </summary>
         private System.Timers.Timer _initialTimer;
         private System.Timers.Timer _eventSendingTimer;
@@ -227,8 +227,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
             _initialTimer = new System.Timers.Timer(initialTimerInterval);
 
-            // Single shot: its only job is to hand over to the repeating timer.
+            // Single shot: its only job is to hand over to the repeating timer. It ticks on the
+            // UI thread, so the handover cannot run while a release stops the timers.
             _initialTimer.AutoReset = false;
+            _initialTimer.SynchronizingObject = this;
             _initialTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnInitialTimerDone);
             _initialTimer.Start();
         }
@@ -257,8 +259,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             if (_initialTimer != null)
             {
                 _initialTimer.Stop();
-                // Detaching Elapsed keeps a tick already queued from calling back after the timer
-                // has been dropped.
+                // Detaching Elapsed keeps a later tick from calling back after the timer has been
+                // dropped; a tick already queued finds the field changed and does nothing.
                 _initialTimer.Elapsed -= new System.Timers.ElapsedEventHandler(OnInitialTimerDone);
                 _initialTimer = null;
             }
@@ -283,6 +285,11 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         // Wird aufgerufen wenn Initial Time abgelaufen
         private void OnInitialTimerDone(Object source, System.Timers.ElapsedEventArgs e)
         {
+            // A tick queued before a release has nothing to hand over to.
+            if (source != _initialTimer)
+            {
+                return;
+            }
             StopInitialTimer();
             StartEventSendingTimer();
         }

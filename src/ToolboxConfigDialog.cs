@@ -44,6 +44,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 		[DllImport("kernel32.dll", EntryPoint="LoadLibraryEx", SetLastError=true, CharSet=CharSet.Auto)] private static extern System.IntPtr LoadLibraryEx(string lpLibFileName, System.IntPtr hFile, int dwFlags);
 		[DllImport("kernel32.dll", EntryPoint="FreeLibrary", SetLastError=true, CharSet=CharSet.Auto )] private static extern int FreeLibrary(System.IntPtr hLibModule);
 		[DllImport("user32.dll", EntryPoint="LoadBitmap", SetLastError=true, CharSet=CharSet.Auto )] private static extern System.IntPtr LoadBitmap(System.IntPtr hInstance, System.IntPtr resID);
+		[DllImport("gdi32.dll", EntryPoint="DeleteObject", SetLastError=true, CharSet=CharSet.Auto )] private static extern int DeleteObject(System.IntPtr hObject);
 
 
 		private System.Windows.Forms.ColumnHeader columnName;
@@ -344,6 +345,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 						System.IntPtr iconResID = (System.IntPtr) item.IconResourceID;
 						System.IntPtr handle = LoadBitmap( intLib, iconResID );
 						bmp = Bitmap.FromHbitmap( handle );
+						// FromHbitmap copies the bitmap, so the loaded handle is released here.
+						DeleteObject( handle );
 					}
 				}
 				catch (System.OutOfMemoryException)

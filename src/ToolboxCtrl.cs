@@ -1282,6 +1282,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
 		protected override void OnSizeChanged(EventArgs e)
 		{
+			base.OnSizeChanged(e);
 			RecalcPanesSizes();
 			Invalidate();
 		}

@@ -547,10 +547,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library {
 
         /// <summary>
         /// After a Yes, drops the user's toolbox files, reloads the configuration, and rebuilds the
-        /// list. Nothing happens if the error service cannot be found.
+        /// list. Nothing happens without the snap-in or if the error service cannot be found.
         /// </summary>
         public void OnResetToolbox() {
-            IUIErrorService errorService = _snapin.Context.GetService(typeof(IUIErrorService)) as IUIErrorService;
+            IUIErrorService errorService = _snapin == null ? null : _snapin.Context.GetService(typeof(IUIErrorService)) as IUIErrorService;
             if (errorService != null) {
                 if (errorService.DisplayErrorMessage(
                         this,

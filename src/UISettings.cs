@@ -92,15 +92,14 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             }
 
             PaneSettings paneSettings = null;
-            // Casting each child to XmlElement throws InvalidCastException if a comment or text
-            // node sits directly under ContentControlSettings.
-            foreach (XmlElement xel in xmlNode.ChildNodes)
+            // A comment or text node directly under ContentControlSettings is skipped.
+            foreach (XmlNode xel in xmlNode.ChildNodes)
             {
-                // A constructor never returns null, so the null check below always passes; a child
-                // that is not "ContentControl" still yields a PaneSettings with a null Name.
+                // A child that is not "ContentControl" yields a PaneSettings with a null Name,
+                // which is skipped.
                 paneSettings = new PaneSettings(xel);
 
-                if (paneSettings != null)
+                if (paneSettings.Name != null)
                 {
                     // set pane settings                    
                     SetContentControlSettings(paneSettings.Name, paneSettings);

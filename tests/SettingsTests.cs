@@ -31,6 +31,20 @@ namespace Library.Tests
         }
 
         [Fact]
+        public void CommentsInTheSettingsFileAreSkipped()
+        {
+            string path = Path.Combine(_folder, "toolboxUIsettings.xml");
+            File.WriteAllText(path, "<UISettings><Frames><!-- frames --><Frame Name=\"ToolboxFrame\" Visible=\"True\"><Settings><!-- icons -->"
+                + "<Setting Name=\"BigIcons\">True</Setting></Settings></Frame></Frames><ContentControlSettings><!-- panes -->"
+                + "<ContentControl Name=\"Image browser\"><!-- links --><Setting Name=\"Folder\">pictures</Setting></ContentControl></ContentControlSettings></UISettings>");
+            UISettingsEx loaded = new UISettingsEx();
+
+            Assert.True(loaded.Load(path));
+            Assert.Equal("True", loaded.FramesSettings.GetSetting("ToolboxFrame").Settings["BigIcons"]);
+            Assert.Equal("pictures", loaded.GetContentControlSettings("Image browser").GetSetting("Folder"));
+        }
+
+        [Fact]
         public void LegacyFileWithOtherRootKeepsDefaults()
         {
             string path = Path.Combine(_folder, "toolboxstates.xml");

@@ -71,6 +71,22 @@ namespace Library.Tests
         }
 
         [Fact]
+        public void ResizingTheToolboxFrameRaisesTheToolboxResizeEvents()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                int sizeChanged = 0;
+                int resized = 0;
+                test.Toolbox.SizeChanged += delegate { sizeChanged++; };
+                test.Toolbox.Resize += delegate { resized++; };
+                test.Toolbox.Parent.Height -= 50;
+                System.Windows.Forms.Application.DoEvents();
+                Assert.NotEqual(0, sizeChanged);
+                Assert.NotEqual(0, resized);
+            }
+        }
+
+        [Fact]
         public void LegacyStatesFileIsConvertedAtStart()
         {
             using (TestWorkbench first = new TestWorkbench())

@@ -74,6 +74,28 @@ namespace Library.Tests
         }
 
         [Fact]
+        public void RightOnTheLastLargeIconOfAPartlyFilledRowKeepsTheSelection()
+        {
+            using (TestWorkbench test = new TestWorkbench())
+            {
+                test.Expand("Simple Objects");
+                Assert.True(test.Command("LibCMD.ToggleBigIcons"));
+                Pane pane = test.SnapIn.ToolboxService.GetPane("Simple Objects", false);
+                int last = pane.GetItemCount(CountArgs.AllItems) - 1;
+                PaneItemCtrl switchCtrl = FindItem(test, "Simple Objects", "Switch");
+                Assert.Same(pane.Items[last], switchCtrl.Item);
+                // the last row has room for one more icon
+                Assert.True(switchCtrl.Right + switchCtrl.Width <= switchCtrl.Parent.ClientSize.Width);
+
+                Click(switchCtrl);
+                Key(switchCtrl, Keys.Right);
+                Assert.Equal(last, pane.SelectedIndexOfVisible);
+                Key(switchCtrl, Keys.Left);
+                Assert.Equal(last - 1, pane.SelectedIndexOfVisible);
+            }
+        }
+
+        [Fact]
         public void StatesFollowTheEditorViewAndTheDeviceType()
         {
             using (TestWorkbench test = new TestWorkbench())
