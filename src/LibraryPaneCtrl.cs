@@ -1434,8 +1434,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             string creatorString = "Creator:";
             string datecreatedString = "Creation Date:";
             string commentsString = "Comment:";
-            string cancelString = " OK ";
-            string okString = "Cancel";
+            string okString = " OK ";
+            string cancelString = "Cancel";
             string propertiesString = "Properties: ";
 
             if (resourceManager != null)
@@ -1445,11 +1445,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 resourceManager.GetString("localized_ModificationDate");
                 resourceManager.GetString("localized_Modificator");
                 commentsString = resourceManager.GetString("localized_Comment");
-                // The "OK" and "Cancel" variables are named the wrong way round. They are also
-                // written to the opposite XML elements, so each label still ends up in the right
-                // place.
-                okString = resourceManager.GetString("localized_Cancel");
-                cancelString = resourceManager.GetString("localized_OK");
+                cancelString = resourceManager.GetString("localized_Cancel");
+                okString = resourceManager.GetString("localized_OK");
                 propertiesString = resourceManager.GetString("localized_Properties");
             }
 
@@ -1491,11 +1488,11 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             root.AppendChild(information);
 
             information = doc.CreateElement("localized_OK");
-            information.InnerText = cancelString;
+            information.InnerText = okString;
             root.AppendChild(information);
 
             information = doc.CreateElement("localized_Cancel");
-            information.InnerText = okString;
+            information.InnerText = cancelString;
             root.AppendChild(information);
 
             information = doc.CreateElement("Path");
