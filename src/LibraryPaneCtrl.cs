@@ -2843,7 +2843,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 // own transaction once its data has been captured.
                 if (treeSubCategories.SelectedNode != null && treeSubCategories.SelectedNode.Parent != null && this.SelectedLibrary != null &&!this.SelectedLibrary.Readonly)
                 {
-                    SubcategoryTreeNode tree = treeSubCategories.SelectedNode as SubcategoryTreeNode;
+                    SubcategoryTreeNode treeNode = treeSubCategories.SelectedNode as SubcategoryTreeNode;
                     retValue = GetData_Category(sourceSubCategory, false, true);
                     if (sourcePath.Equals(string.Empty) &&
                         treeSubCategories.SelectedNode != null)
@@ -2862,7 +2862,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
                     using (UtahTransaction myTrans = TransactionString.CreateUtahTransaction("Category_Cut", transactionHost))
                     {
-                        tree.SubCategory.Delete();
+                        treeNode.SubCategory.Delete();
                         myTrans.Commit();
                     }
                 }
@@ -3200,16 +3200,16 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             ICollection collection = this.LibraryPane.SelectedPaneItems;
             if (collection != null && collection.Count > 0)
             {
-                IDataObject dataObject2 = null;
+                IDataObject selectedItemData = null;
 
                 arrayListDataObjects = new ArrayList(collection.Count);
 
                 foreach (LibraryPaneItem libPaneItem in collection)
                 {
-                    dataObject2 = GetData_LibraryItem(libPaneItem.GetLibraryItem(), isDragDrop, isCut);
-                    if (dataObject2 != null)
+                    selectedItemData = GetData_LibraryItem(libPaneItem.GetLibraryItem(), isDragDrop, isCut);
+                    if (selectedItemData != null)
                     {
-                        arrayListDataObjects.Add(dataObject2);
+                        arrayListDataObjects.Add(selectedItemData);
                     }
                 }
             }
