@@ -1403,8 +1403,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             // The 48×48 icon is drawn on a WhiteSmoke background and written to the temp folder as
             // img.bmp. The stylesheet for the properties page reads it from there.
             Bitmap imagetoSave = new Bitmap(48, 48);
-            Graphics imagetoSaveGraph = null;
-            imagetoSaveGraph = Graphics.FromImage(imagetoSave);
+            Graphics imagetoSaveGraph = Graphics.FromImage(imagetoSave);
 
             SolidBrush b = new SolidBrush(Color.WhiteSmoke);
             imagetoSaveGraph.FillRectangle(b, 0, 0, 48, 48);
@@ -1500,8 +1499,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             root.AppendChild(information);
 
             information = doc.CreateElement("ReadOnly");
-            bool bReadOnly = SelectedLibrary.Readonly;
-            if (bReadOnly)
+            if (SelectedLibrary.Readonly)
             {
                 information.InnerText = "readonly";
             }
@@ -1817,9 +1815,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         /// </summary>
         private void GetLibraryDataFromPane(bool bClear)
         {
-            LibraryPane libPane = LibraryPane;
-
-            foreach (Library lib in libPane.Libraries)
+            foreach (Library lib in LibraryPane.Libraries)
             {
                 InsertLibrary(lib);
             }
@@ -1938,8 +1934,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 using (UtahTransaction myTrans = TransactionString.CreateUtahTransaction("Category_Rename", this.transactionHost))
                 {
                     treeNode.SubCategory.DisplayName = newName;
-                    string tmp = treeNode.SubCategory.DisplayName;
-                    if (tmp != newName)
+                    if (treeNode.SubCategory.DisplayName != newName)
                     {
                         // The library may refuse or alter the new name. When the stored name
                         // differs from the label, the edit and the transaction are both undone.
@@ -2310,9 +2305,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             if (serviceContainer != null && this.SelectedLibrary != null)
             {
                 IFormatterService formatterService = serviceContainer.GetService(typeof(IFormatterService)) as IFormatterService;
-                IUtahFormatter myFormatter = formatterService.GetFormatter(this.SelectedLibrary.LibraryContext);
-
-                return myFormatter;
+                return formatterService.GetFormatter(this.SelectedLibrary.LibraryContext);
             }
 
             return null;
@@ -3280,9 +3273,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 }
             }
 
-            UtahDataObject utahDataObject = ToolboxDataItem.CloneDataObject(dataObject) as UtahDataObject;
-
-            return utahDataObject;
+            return ToolboxDataItem.CloneDataObject(dataObject) as UtahDataObject;
         }
 
         /// <summary>
