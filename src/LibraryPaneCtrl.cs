@@ -980,7 +980,6 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         /// </summary>
         private void LibraryItem_Move(bool isSameLibrary, LibraryClipboardInfo clipboardInfo, Library targetLibrary, SubCategory targetSubCategory)
         {
-            IDataObject dataObject = clipboardInfo.LibraryItemDataObject;
             ICollection collection = clipboardInfo.LibraryItemCollection;
 
             // check for project library
@@ -1115,7 +1114,6 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         private void LibraryItem_Paste(LibraryClipboardInfo clipboardInfo, Library targetLibrary, SubCategory targetSubCategory)
         {
-            IDataObject dataObject = clipboardInfo.LibraryItemDataObject;
             ICollection collection = clipboardInfo.LibraryItemCollection;
 
             // check for project library
@@ -4105,8 +4103,6 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         //----------------------------------------------------------------------------------
         private string GetLibraryPath(LibraryPath kindOfPath)
         {
-            string retPath = String.Empty;
-
             ILibraryService libService = LibraryService;
             if (libService == null)
             {
