@@ -946,9 +946,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			if (_updating)
 			{
 				if (messg.Msg == WM_ERASEBKGND)
-					messg.Msg = 0;
+					messg.Msg = WM_NULL;
 				else if (messg.Msg == WM_PAINT)
-					messg.Msg = 0;
+					messg.Msg = WM_NULL;
 			}
 			base.WndProc (ref messg);
 		}
