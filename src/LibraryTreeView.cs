@@ -254,28 +254,28 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					case LibraryStates.Open:
 					    // A closed Open library shows index 0 unless it contains the selection.
 					    // When selected, it always shows index 1.
-					    ImageIndex = open ? 1 : 0;
-					    SelectedImageIndex = 1;
+					    ImageIndex = open ? (int)LibraryTreeView.ImageIndices.LIBOPEN : (int)LibraryTreeView.ImageIndices.LIBCLOSED;
+					    SelectedImageIndex = (int)LibraryTreeView.ImageIndices.LIBOPEN;
 					    break;
 					case LibraryStates.Convertable:
-						ImageIndex = 5;
-						SelectedImageIndex = 5;
+						ImageIndex = (int)LibraryTreeView.ImageIndices.LIBCONVERTABLE;
+						SelectedImageIndex = (int)LibraryTreeView.ImageIndices.LIBCONVERTABLE;
                         break;
 					case LibraryStates.ConversionFailed:
 						ImageIndex = 7;
 						SelectedImageIndex = 7;
                         break;
 					default:
-					    ImageIndex = 4;
-					    SelectedImageIndex = 4;
+					    ImageIndex = (int)LibraryTreeView.ImageIndices.LIBINVALID;
+					    SelectedImageIndex = (int)LibraryTreeView.ImageIndices.LIBINVALID;
                 		break;
 				}
 			}
 			else
 			{
 				// A node without a library gets the unknown-library image, index 6.
-				ImageIndex = 6;
-				SelectedImageIndex = 6;
+				ImageIndex = (int)LibraryTreeView.ImageIndices.LIBUNKNOWN;
+				SelectedImageIndex = (int)LibraryTreeView.ImageIndices.LIBUNKNOWN;
 			}
 		}
 

@@ -62,8 +62,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			subCategory = sub;
             // Image list positions 2 and 3 are the subcategory icons for normal and selected
             // state.
-            ImageIndex = 2;
-            SelectedImageIndex = 3;
+            ImageIndex = (int)LibraryTreeView.ImageIndices.FOLDERCLOSED;
+            SelectedImageIndex = (int)LibraryTreeView.ImageIndices.FOLDEROPEN;
 
 			// The handler is removed in Dispose; without that the subcategory would keep this node
 			// alive and keep updating it.
