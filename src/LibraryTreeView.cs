@@ -362,7 +362,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 {
                     SubcategoryTreeNode node = SelectedNode as SubcategoryTreeNode;
                     if (node != null)
-					    return ((SubcategoryTreeNode)SelectedNode).SubCategory;
+					    return node.SubCategory;
                 }
 
 				return null;
@@ -654,8 +654,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				(_dragDrop_StartTreeNode != null && _dragDrop_StartTreeNode.Parent != null &&
 				new Point(e.X, e.Y) != _startDragDrop))
 			{
-				IDataObject dataObject = null;
-                dataObject = ((LibraryPaneCtrl)(this.Parent)).GetClipboardDataCopy(null, _dragDrop_StartTreeNode.SubCategory, _dragDrop_StartTreeNode.FullPathHashCode, true);
+                IDataObject dataObject = ((LibraryPaneCtrl)(this.Parent)).GetClipboardDataCopy(null, _dragDrop_StartTreeNode.SubCategory, _dragDrop_StartTreeNode.FullPathHashCode, true);
 				if (dataObject != null)
 				{
 					// Dispose the sync only for the UI thread
@@ -721,8 +720,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             if (library == null)
                 return false;
 
-			LibraryTreeNode libraryNode = null;
-			libraryNode = Find(library) as LibraryTreeNode;
+			LibraryTreeNode libraryNode = Find(library) as LibraryTreeNode;
 			if (libraryNode != null)
 			{
 				libraryNode.Dispose();
@@ -1320,7 +1318,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             if (libPaneCtrl != null && libPaneCtrl.ContextMenuTreeViewIsVisible == true)
                 return string.Empty;
 
-            TreeNode hitNode = (GetNodeAt(PointToClient(ptMouse))) as TreeNode;
+            TreeNode hitNode = GetNodeAt(PointToClient(ptMouse));
             if (hitNode != null)
             {
                 LibraryTreeNode libNode = hitNode as LibraryTreeNode;
@@ -1343,9 +1341,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         Rectangle IHmiHelpObjectSupport.GetHelpObjectRectangle(object sender)
         {
-            Rectangle rectTypeChooser = System.Drawing.Rectangle.Empty;
-
-            return rectTypeChooser;
+            return System.Drawing.Rectangle.Empty;
         }
 
 
