@@ -555,9 +555,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				}
 				else
 				{
-					TreeNode node2 = Find(name, node.Nodes);
-					if (node2 != null)
-						return node2;
+					TreeNode foundNode = Find(name, node.Nodes);
+					if (foundNode != null)
+						return foundNode;
 				}
 			}
 
@@ -584,9 +584,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				}
 				else
 				{
-					TreeNode node2 = Find(cat, node.Nodes);
-					if (node2 != null)
-						return node2;
+					TreeNode foundNode = Find(cat, node.Nodes);
+					if (foundNode != null)
+						return foundNode;
 				}
 			}
 
@@ -886,7 +886,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
                 // Bug 143428: Master library is no longer readonly, so has to
                 // be treated as another library in terms of sorting. 
-                LibraryTreeNode tln = null;
+                LibraryTreeNode masterNode = null;
                 // Sorting is alphabetical, which can move the master library down. It is moved
                 // back to index 0 here, and Sorted is switched off so the order stays as set.
                 foreach (TreeNode childNode in this.Nodes)
@@ -894,18 +894,18 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                     LibraryTreeNode ltn = childNode as LibraryTreeNode;
                     if (ltn != null && ltn.Library.LibraryType == LibraryTypes.Master)
                     {
-                        tln = ltn;
+                        masterNode = ltn;
                         break;
                     }
                 }
-                if (tln != null)
+                if (masterNode != null)
                 {
                     Sorted = false;
-                    if (tln.Index != 0)
+                    if (masterNode.Index != 0)
                     {
                         _internalTreeViewChange = true;
-                        this.Nodes.Remove(tln);
-                        this.Nodes.Insert(0, tln);
+                        this.Nodes.Remove(masterNode);
+                        this.Nodes.Insert(0, masterNode);
                         _internalTreeViewChange = false;
                     }
                 }
@@ -982,17 +982,17 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			Point pos = PointToClient(Cursor.Position);
 			TreeNode hitNode = null, newNode = null;
       
-			TreeNode ttNode = GetNodeAt(pos) ;
-			if (ttNode != null)
+			TreeNode cursorNode = GetNodeAt(pos) ;
+			if (cursorNode != null)
 			{
-				Rectangle r = ttNode.Bounds;
+				Rectangle r = cursorNode.Bounds;
 				// The hit area is widened 18 pixels to the left of the label so the node icon also
 				// counts as a drop target. For bounds at Left 40 and Width 60, the area is x 22 to
 				// 122.
-				Rectangle r2 = new Rectangle(r.Left - 18, ttNode.Bounds.Top, ttNode.Bounds.Width + 18, ttNode.Bounds.Height);
+				Rectangle r2 = new Rectangle(r.Left - 18, cursorNode.Bounds.Top, cursorNode.Bounds.Width + 18, cursorNode.Bounds.Height);
 				if (r2.Contains(pos))
 				{
-					hitNode = ttNode;
+					hitNode = cursorNode;
 				}
 			}
 
@@ -1029,17 +1029,17 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				this.dd_scroll++;
 				if(dd_scroll > 3)
 				{
-					if(ttNode != null && pos.Y <= 5)
+					if(cursorNode != null && pos.Y <= 5)
 					{
-                        newNode = ttNode.PrevVisibleNode;
+                        newNode = cursorNode.PrevVisibleNode;
 						if(newNode != null)
 						{
 							newNode.EnsureVisible();
 						}
 					}
-					if(ttNode != null && pos.Y >= this.ClientSize.Height - 5)
+					if(cursorNode != null && pos.Y >= this.ClientSize.Height - 5)
 					{
-                        newNode = ttNode.NextVisibleNode;
+                        newNode = cursorNode.NextVisibleNode;
 						if(newNode != null)
 						{
 							newNode.EnsureVisible();
