@@ -412,8 +412,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             DragDropEffects effect = DragDropEffects.None;
             if (dataObject.GetDataPresent("component_types"))
             {
-                object component_types = dataObject.GetData("component_types");
-                string strCompTypes = component_types as string;
+                string strCompTypes = dataObject.GetData("component_types") as string;
                 // Expects a string; other data under this format makes strCompTypes null and Split
                 // throws.
                 foreach (string compType in strCompTypes.Split(';'))
