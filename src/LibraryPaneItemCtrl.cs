@@ -62,7 +62,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 if (libItem != null)
                 {
 					// This is the default message
-					string strMsg = "Creator:", strActionDateMsg = "Modified:", strNameMsg = "Name:";
+					string strCreatorMsg = "Creator:", strActionDateMsg = "Modified:", strNameMsg = "Name:";
 
 					// we have to use resources here, because we may be running on a different machine using localized OS
 					// so we need resources for different languages
@@ -70,7 +70,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					if (null != rm)
 					{
 						// get the string for 'created'
-						strMsg = rm.GetString("localized_Creator");
+						strCreatorMsg = rm.GetString("localized_Creator");
 						// get the string for 'last change'
 						strNameMsg = rm.GetString("localized_Name");
 						strActionDateMsg = rm.GetString("localized_ModificationDate");
@@ -81,7 +81,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                         // Errors reading item data yield a fixed message instead of failing the
                         // tooltip, but out-of-memory and stack overflow are rethrown.
                         sb.AppendFormat("{0} {1}\n{2} {3}\n{4} {5}", strNameMsg, libItem.DisplayName,
-                            strMsg, libItem.Creator,
+                            strCreatorMsg, libItem.Creator,
                             strActionDateMsg, libItem.DateOfLastChange.ToLocalTime().ToString());
                     }
                     catch (StackOverflowException)
