@@ -20,14 +20,14 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         public FolderLinkTreeNodeBase(string inPath)
         {
             this.Rename( inPath );
-            this.SelectedImageIndex = 4;
-            this.ImageIndex = 5;
+            this.SelectedImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.FOLDEROPEN;
+            this.ImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.FOLDERCLOSED;
         }
 
         public FolderLinkTreeNodeBase()
         {
-            this.SelectedImageIndex = 4;
-            this.ImageIndex = 5;
+            this.SelectedImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.FOLDEROPEN;
+            this.ImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.FOLDERCLOSED;
         }
         #endregion
 
@@ -363,8 +363,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
             if (_isValid)
             {
-                this.SelectedImageIndex = 2;
-                this.ImageIndex = 3;
+                this.SelectedImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.LINKOPEN;
+                this.ImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.LINKCLOSED;
 
                 // The children are read before the watcher is created, so events only arrive once
                 // the tree can resolve their paths.
@@ -374,8 +374,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             }
             else
             {
-                this.SelectedImageIndex = 6;
-                this.ImageIndex = 6;
+                this.SelectedImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.LINKINVALID;
+                this.ImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.LINKINVALID;
                 _isWatcherAttached = false;
             }
 
@@ -539,13 +539,13 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         {
             if( this.IsValid )
             {
-                this.SelectedImageIndex = 2;
-                this.ImageIndex = 3;
+                this.SelectedImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.LINKOPEN;
+                this.ImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.LINKCLOSED;
             }
             else
             {
-                this.SelectedImageIndex = 6;
-                this.ImageIndex = 6;
+                this.SelectedImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.LINKINVALID;
+                this.ImageIndex = (int)ImageFileBrowserTreeView.ImageIndices.LINKINVALID;
             }
         }
 
