@@ -91,7 +91,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                         // differ only in case cannot both be reached.
                         if (0 == string.Compare(node.Text, nodeNames[index], true))
                         {
-                            return this.GetNode(node as TreeNode, nodeNames, index + 1);
+                            return this.GetNode(node, nodeNames, index + 1);
                         }
 
                     }
@@ -117,7 +117,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                     }
                     else
                     {
-                        return this.GetParentNode(this as TreeNode, nodeNames, 0);
+                        return this.GetParentNode(this, nodeNames, 0);
                     }
                 }
             }
@@ -143,7 +143,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
                         if (0 == string.Compare(node.Text, nodeNames[index], true))
                         {
-                            return this.GetParentNode(node as TreeNode, nodeNames, index + 1);
+                            return this.GetParentNode(node, nodeNames, index + 1);
                         }
 
                     }
@@ -163,7 +163,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 {
                     // The walk starts at this node with the first segment, so the path must be
                     // relative to the link folder, as the watcher reports it.
-                    return this.GetNode(this as TreeNode , nodeNames, 0);
+                    return this.GetNode(this, nodeNames, 0);
                 }
             }
             return null;

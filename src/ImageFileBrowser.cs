@@ -1072,7 +1072,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         private bool OnUpdateUI_CopyLink()
         {
-            ImageFileBrowserListViewItem item = GetSelectedListViewItem() as ImageFileBrowserListViewItem;
+            ImageFileBrowserListViewItem item = GetSelectedListViewItem();
             if (item == null)
             {
                 return false;
@@ -1083,7 +1083,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         private bool OnUpdateUI_EditImage()
         {
-            ImageFileBrowserListViewItem item = GetSelectedListViewItem() as ImageFileBrowserListViewItem;
+            ImageFileBrowserListViewItem item = GetSelectedListViewItem();
             if (item == null)
             {
                 return false;
@@ -1187,7 +1187,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         private void OnCommand_EditImage()
         {
-            ImageFileBrowserListViewItem item = GetSelectedListViewItem() as ImageFileBrowserListViewItem;
+            ImageFileBrowserListViewItem item = GetSelectedListViewItem();
             if (item != null)
             {
                 // Opens the file with the program the shell has registered for its type.
@@ -1197,7 +1197,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         private void OnCommand_CopyLink()
         {
-            ImageFileBrowserListViewItem item = GetSelectedListViewItem() as ImageFileBrowserListViewItem;
+            ImageFileBrowserListViewItem item = GetSelectedListViewItem();
             if (item != null)
             {
                 System.Windows.Forms.IDataObject dataObject = item.GetDataObject();
