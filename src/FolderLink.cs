@@ -81,8 +81,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				return null;
 			}
 
-			XmlAttribute xmlAttribute=null;
-         xmlAttribute=xmlDocument.CreateAttribute("Type");
+			XmlAttribute xmlAttribute=xmlDocument.CreateAttribute("Type");
 			xmlAttribute.InnerText=_type.ToString();
 			myBMElement.Attributes.Append(xmlAttribute);
 

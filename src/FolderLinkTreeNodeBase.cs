@@ -57,8 +57,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             // name without a separator shows as an empty node text.
             if (index > 0)
             {
-                string str = path.Substring(index + 1, len2);
-                return str;
+                return path.Substring(index + 1, len2);
             }
 
             return String.Empty;
@@ -242,9 +241,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             }
             else
             {
-                string[] folders = null;
-
-                folders = FileSystemHelper.DirectoryGetDirectories( _path );
+                string[] folders = FileSystemHelper.DirectoryGetDirectories( _path );
 
                 if( folders != null && folders.Length > 0 )
                 {
@@ -387,8 +384,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         // File system notifications
         private void OnDirectoryChanged(object source, FileSystemEventArgs e)
         {
-            WatcherChangeTypes wct = e.ChangeType;
-            switch (wct)
+            switch (e.ChangeType)
             {
                 case WatcherChangeTypes.Created:
                 {
@@ -596,9 +592,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             _watcher.Renamed += new RenamedEventHandler(this.OnDirectoryRenamed);
 
             _watcherConnected = true;
-            bool result = _watcher.SetPath(this.LinkPath);
-
-            return result;
+            return _watcher.SetPath(this.LinkPath);
         }
         #endregion
 

@@ -562,7 +562,6 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         #region event handling
         private void OnTreeView_BeforeSelect(object sender, TreeViewCancelEventArgs e)
         {
-            TreeNode treeNode = e.Node;
             FolderLinkTreeNodeBase folderNode = e.Node as FolderLinkTreeNodeBase;
 
             // Root nodes that are not folder nodes are selected without any checks.
@@ -655,7 +654,6 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         private void OnTreeView_AfterSelect(object sender, TreeViewEventArgs e)
         {
-            TreeNode treeNode = e.Node;
             FolderLinkTreeNodeBase folderNode = e.Node as FolderLinkTreeNodeBase;
             // store last selected node for refreshing the listview (null for a root)
             _selectedTreeNode = folderNode;

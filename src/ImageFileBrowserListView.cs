@@ -296,9 +296,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
             _watcherConnected = true;
 
-            bool res = _watcher.SetPath(path);
-
-            return res;
+            return _watcher.SetPath(path);
         }
 
         private void RemoveWatcher()
@@ -502,8 +500,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 return null;
             }
 
-            ImageFileBrowserListViewItem newItem;
-            newItem = new ImageFileBrowserListViewItem(fileName, 0);
+            ImageFileBrowserListViewItem newItem = new ImageFileBrowserListViewItem(fileName, 0);
             newItem.SubItems.Add(fileExtension);
             newItem.Tag = path;
             newItem.Font = ToolboxConstants.PaneItemSmallFont;

@@ -299,8 +299,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
         public System.Drawing.Rectangle GetHelpObjectRectangle(object sender)
         {
-            System.Drawing.Rectangle rect = System.Drawing.Rectangle.Empty;
-            return rect;
+            return System.Drawing.Rectangle.Empty;
         }
 
         public string GetActualValue(object sender, string key)
