@@ -863,7 +863,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             {
                 return null;
             }
-            return _listView.SelectedItems[0] as ImageFileBrowserListViewItem; ;
+            return _listView.SelectedItems[0] as ImageFileBrowserListViewItem;
         }
 
         private TreeNode GetSelectedTreeNode()
