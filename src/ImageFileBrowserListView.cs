@@ -159,28 +159,28 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             _path = path;
             // Get all files in the path and store filenames
             // in an ArrayList
-            ArrayList extensionsFound = new ArrayList(100);
+            ArrayList filesFound = new ArrayList(100);
             // A file matching more than one extension pattern would be listed twice.
             foreach (string extension in ToolboxConstants.IMAGEFILEEXTENSIONS)
             {
                 string[] filesFiltered = FileSystemHelper.DirectoryGetFiles(path, "*" + extension);
                 if (filesFiltered != null && filesFiltered.Length > 0)
                 {
-                    extensionsFound.AddRange(filesFiltered);
+                    filesFound.AddRange(filesFiltered);
                 }
             }
 
             _imageIndex = 1;	// reset the current image index
             // any files? An empty folder is watched at once, so images copied into it appear.
-            if (extensionsFound.Count == 0)
+            if (filesFound.Count == 0)
             {
                 StartWatcher(_path);
                 return;
             }
 
             // Copy the file names to an array
-            _files = new string[extensionsFound.Count];
-            extensionsFound.CopyTo(_files);
+            _files = new string[filesFound.Count];
+            filesFound.CopyTo(_files);
 
             // Reset some variables
             _remainingFiles = 0;
