@@ -1521,10 +1521,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             ResourceManager rm = new ResourceManager("Siemens.Welrator.Hmi.Utah.Library.ToolboxCtrl", System.Reflection.Assembly.GetExecutingAssembly());
             // Captions and tooltips come from the ToolboxCtrl resources. Icons come from the
             // Toolbox resources, looked up by item name.
-            ResourceManager resourceManager2 = new ResourceManager("Siemens.Welrator.Hmi.Utah.Library.Toolbox", System.Reflection.Assembly.GetExecutingAssembly());
+            ResourceManager iconResourceManager = new ResourceManager("Siemens.Welrator.Hmi.Utah.Library.Toolbox", System.Reflection.Assembly.GetExecutingAssembly());
             if (rm != null)
             {
-                if (resourceManager2 != null)
+                if (iconResourceManager != null)
                 {
                     // initialize toolbar item list
                     _toolbarToolTips.Clear();
@@ -1566,7 +1566,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                     Icon icon = null;
                     for (int imageIndex = 0; imageIndex < _toolbarItemsNumber; imageIndex++)
                     {
-                        icon = resourceManager2.GetObject(_toolbarItemNames[imageIndex]) as Icon;
+                        icon = iconResourceManager.GetObject(_toolbarItemNames[imageIndex]) as Icon;
                         if (icon != null)
                         {
                             bitmap = icon.ToBitmap();
