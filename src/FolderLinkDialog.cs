@@ -368,12 +368,12 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
 		private void buttonFolderBrowse_Click(object sender, System.EventArgs e)
 		{
-			BrowseForFolder inBrowser=new BrowseForFolder(this.Handle);
+			BrowseForFolder browser=new BrowseForFolder(this.Handle);
 			string selectedPath=this.textBoxFolderLinkPath.Text;
-			inBrowser.GetFolder(selectedPath);
-			if(inBrowser.Selected)
+			browser.GetFolder(selectedPath);
+			if(browser.Selected)
 			{
-				this.textBoxFolderLinkPath.Text=inBrowser.ResultDirectory;
+				this.textBoxFolderLinkPath.Text=browser.ResultDirectory;
 			}
 		}
 
