@@ -28,7 +28,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
       private void Initialize()
       {
-         ResourceManager list =
+         ResourceManager resources =
             new ResourceManager("Siemens.Welrator.Hmi.Utah.Library.Toolbox",
                Assembly.GetExecutingAssembly());
 
@@ -39,8 +39,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
          _buttonScrollUp.ScrollType=ScrollTypes.Up;
          _buttonScrollUp.DoScroll+=new EventHandler(ScrollUp_Clicked);
          _buttonScrollUp.MouseUp+=new MouseEventHandler(ScrollButtons_MouseUp);
-         _buttonScrollUp.SmallImage=list.GetObject("bmpUpEnabled") as System.Drawing.Bitmap;
-         _buttonScrollUp.SmallDisabledImage=list.GetObject("bmpUpDisabled") as System.Drawing.Bitmap;
+         _buttonScrollUp.SmallImage=resources.GetObject("bmpUpEnabled") as System.Drawing.Bitmap;
+         _buttonScrollUp.SmallDisabledImage=resources.GetObject("bmpUpDisabled") as System.Drawing.Bitmap;
 
          _buttonScrollDown=new TBScrollButton();
          _buttonScrollDown.Name="ScrollDown";
@@ -48,8 +48,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
          _buttonScrollDown.ScrollType=ScrollTypes.Down;
          _buttonScrollDown.DoScroll+=new EventHandler(ScrollDown_Clicked);
          _buttonScrollDown.MouseUp+=new MouseEventHandler(ScrollButtons_MouseUp);
-         _buttonScrollDown.SmallImage=list.GetObject("bmpDownEnabled") as System.Drawing.Bitmap;
-         _buttonScrollDown.SmallDisabledImage=list.GetObject("bmpDownDisabled") as System.Drawing.Bitmap;
+         _buttonScrollDown.SmallImage=resources.GetObject("bmpDownEnabled") as System.Drawing.Bitmap;
+         _buttonScrollDown.SmallDisabledImage=resources.GetObject("bmpDownDisabled") as System.Drawing.Bitmap;
 
          // The list gets both scroll buttons, so it must be created after they exist; the down
          // button is passed before the up button.
