@@ -62,8 +62,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             // unregistration reach the same instance.
             if (Help == null)
             {
-                HelpIDResolver restHelp = HelpIDResolver.GetInstance();
-                Help = restHelp.IHelp;
+                HelpIDResolver resolver = HelpIDResolver.GetInstance();
+                Help = resolver.IHelp;
             }
             if (Help != null)
             {
@@ -251,9 +251,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 							as IHmiHelp;
 						if (Help == null)
 						{
-							HelpIDResolver restHelp =
+							HelpIDResolver resolver =
 								HelpIDResolver.GetInstance();
-							Help = restHelp.IHelp;
+							Help = resolver.IHelp;
 						}
 						if (Help != null)
 						{
@@ -1102,14 +1102,14 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             if (resources != null)
             {
                 string strCommand;
-                string text1 = string.Empty ;
+                string text = string.Empty ;
                 for (int i=0; i < toolbarItemsNumber; i++)
                 {
-                    text1 = resources.GetObject("strTBBText" + toolbarItemNames[i]) as String;
-                    if (text1 != null)
+                    text = resources.GetObject("strTBBText" + toolbarItemNames[i]) as String;
+                    if (text != null)
                     {
                         strCommand = "LibCMD.Toolbar." + toolbarItemNames[i];
-                        toolbarToolTips.Add(strCommand, text1);
+                        toolbarToolTips.Add(strCommand, text);
                     }
                 }
             }
