@@ -1682,9 +1682,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
 
 				ResourceManager rm = new System.Resources.ResourceManager(GetType());
-				ResourceManager rm2 = new System.Resources.ResourceManager("Siemens.Welrator.Hmi.Utah.Library.Toolbox", System.Reflection.Assembly.GetExecutingAssembly());
+				ResourceManager rmImages = new System.Resources.ResourceManager("Siemens.Welrator.Hmi.Utah.Library.Toolbox", System.Reflection.Assembly.GetExecutingAssembly());
 
-				if (rm != null && rm2 != null)				
+				if (rm != null && rmImages != null)				
 				{
 					MenuItemX[] menuItems = new MenuItemX[defaultItemCount];
 					Bitmap bmp = null;
@@ -1693,7 +1693,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
 					for (int i = 0; i < defaultItemCount; i++)
 					{
-						icon = rm2.GetObject(toolBarItemNames[i]) as Icon;
+						icon = rmImages.GetObject(toolBarItemNames[i]) as Icon;
 						if(icon != null)
 						{
 							bmp = icon.ToBitmap();
