@@ -306,12 +306,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 {
                     // Moving the cursor one pixel right and back produces a mouse move without
                     // leaving the cursor displaced.
-                    Point mousePos5 = System.Windows.Forms.Cursor.Position;
                     System.Windows.Forms.Cursor.Position =
-                        new Point(mousePos5.X + 1, System.Windows.Forms.Cursor.Position.Y);
-                    Point mousePos6 = System.Windows.Forms.Cursor.Position;
+                        new Point(System.Windows.Forms.Cursor.Position.X + 1, System.Windows.Forms.Cursor.Position.Y);
                     System.Windows.Forms.Cursor.Position =
-                        new Point(mousePos6.X - 1, System.Windows.Forms.Cursor.Position.Y);
+                        new Point(System.Windows.Forms.Cursor.Position.X - 1, System.Windows.Forms.Cursor.Position.Y);
                 }
             }
         }
