@@ -1002,8 +1002,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			/// </summary>
 		private int Calc_PanesHeight(int visiblePanesCount)
 		{
-			int usedHeight = PaneCtrl.PaneHeaderHeight * visiblePanesCount - 1;
-			int nPanesClientHeight = usedHeight;
+			int nPanesClientHeight = PaneCtrl.PaneHeaderHeight * visiblePanesCount - 1;
 			if (_decollapsePaneContainer != null)
 			{
 				nPanesClientHeight += _decollapsePaneContainer.MaxPaneHeight;
@@ -1912,7 +1911,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				// Docking stays off while the dock control is added and is turned on again before
 				// EndInit.
 				this.barManager.DockingEnabled = false;
-				this.barManager.Form = (ContainerControl)this;
+				this.barManager.Form = this;
 				this.barManager.BeginInit();
 
 				DevExpress.XtraBars.BarDockControl barDockControl1 = new DevExpress.XtraBars.BarDockControl();
