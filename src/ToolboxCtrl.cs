@@ -499,7 +499,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                int countDig = _toolbars.Count;
                do
                {
-                  StringBuilder sb = new StringBuilder(9);
+                  StringBuilder sb = new StringBuilder(_commandPrefixTotalLength);
                   sb.Append(_commandPrefix);
                   sb.Append(countDig.ToString("000", CultureInfo.InvariantCulture));
                   sb.Append(".");
@@ -1852,7 +1852,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					// ...end special settings for shared frame and toolbox.
 
 					// adapt toolbarpane prefix 'tb' to panecontainer prefix.
-					menuItem.ImageIndex = 2 + menuItem.ImageIndex;
+					menuItem.ImageIndex = defaultItemCount + menuItem.ImageIndex;
 					menuItem.CommandID = commandPrefix + menuItem.CommandID;
                     menuItem.ID = commandPrefix + menuItem.ID;
 					// to get the attached methode be called
