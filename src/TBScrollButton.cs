@@ -7,8 +7,6 @@ using Siemens.Welrator.Hmi.Utah.Startup.Forms;
 using System.Resources;
 using System.Drawing.Imaging;
 
-using Siemens.Welrator.HMI.UtahToolboxService;
-
 
 
 

@@ -47,10 +47,3 @@ namespace Siemens.Welrator.Hmi.Utah.Startup.Forms
     {
     }
 }
-
-namespace Siemens.Welrator.HMI.UtahToolboxService
-{
-    internal class NamespacePlaceholder
-    {
-    }
-}
