@@ -65,28 +65,26 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
             g.FillRectangle(backBrush, r);
 
-            int height = Height;
-
             // Splits the height into fifths, giving four lines at 1/5 to 4/5; for example a height
             // of 20 gives lines at 4, 8, 12 and 16. Below 5 pixels the result is 0 and a single
             // middle line is drawn instead.
-            int quarter = height / 5;
+            int fifth = Height / 5;
 
-            if (quarter != 0)
+            if (fifth != 0)
             {
                 if (ScrollType != ScrollTypes.Down)
                 {
-                    g.DrawLine(Pens.Black, 0, quarter, Width, quarter);
-                    g.DrawLine(Pens.Gray, 0, quarter * 2, Width, quarter * 2);
-                    g.DrawLine(Pens.DarkGray, 0, quarter * 3, Width, quarter * 3);
-                    g.DrawLine(Pens.LightGray, 0, quarter * 4, Width, quarter * 4);
+                    g.DrawLine(Pens.Black, 0, fifth, Width, fifth);
+                    g.DrawLine(Pens.Gray, 0, fifth * 2, Width, fifth * 2);
+                    g.DrawLine(Pens.DarkGray, 0, fifth * 3, Width, fifth * 3);
+                    g.DrawLine(Pens.LightGray, 0, fifth * 4, Width, fifth * 4);
                 }
                 else
                 {
-                    g.DrawLine(Pens.LightGray, 0, quarter, Width, quarter);
-                    g.DrawLine(Pens.DarkGray, 0, quarter * 2, Width, quarter * 2);
-                    g.DrawLine(Pens.Gray, 0, quarter * 3, Width, quarter * 3);
-                    g.DrawLine(Pens.Black, 0, quarter * 4, Width, quarter * 4);
+                    g.DrawLine(Pens.LightGray, 0, fifth, Width, fifth);
+                    g.DrawLine(Pens.DarkGray, 0, fifth * 2, Width, fifth * 2);
+                    g.DrawLine(Pens.Gray, 0, fifth * 3, Width, fifth * 3);
+                    g.DrawLine(Pens.Black, 0, fifth * 4, Width, fifth * 4);
                 }
             }
             else
