@@ -74,16 +74,16 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					// (base.Enable=value)!!!
 					// Reason: TargetInvocationException
 
-					if ( null != ((PaneItem)this.item))
+					if ( null != this.item)
                     {
-						((PaneItem)this.item).OnRename -= new EventHandler(OnRename);
+						this.item.OnRename -= new EventHandler(OnRename);
                     }
 
 					this.item = value;
 
-					if ( null != ((PaneItem)this.item))
+					if ( null != this.item)
                     {
-						((PaneItem)this.item).OnRename += new EventHandler(OnRename);
+						this.item.OnRename += new EventHandler(OnRename);
                     }
 				}
 				else
@@ -316,7 +316,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
 		protected override void WndProc( ref Message m )
 		{
-			switch ( (int)m.Msg )
+			switch ( m.Msg )
 			{
 				case WM_GETDLGCODE:
 					m.Result = (IntPtr)1;
