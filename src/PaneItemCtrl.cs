@@ -399,29 +399,29 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			p.Dispose();
 
 			RectangleF rectText;
-			Font psiFont = null;
-			StringFormat at  = null;
+			Font textFont = null;
+			StringFormat stringFormat  = null;
 
 			if ( bShowText )
 			{
-				at = new StringFormat();
-				at.Trimming = StringTrimming.EllipsisCharacter;
+				stringFormat = new StringFormat();
+				stringFormat.Trimming = StringTrimming.EllipsisCharacter;
 
 				if ( bBigIcon )
 				{
 					// In big-icon mode the text sits in the bottom 25 pixels of the fixed big item
 					// size, inset one pixel each side.
 					rectText = new RectangleF( 1, PaneCtrl.PaneBigItemHeight - 1 - 25, PaneCtrl.PaneBigItemWidth - 2, 25 );
-					at.Alignment = StringAlignment.Center;
-					at.LineAlignment = StringAlignment.Center;
-					psiFont = ToolboxConstants.PaneItemSmallFont;
+					stringFormat.Alignment = StringAlignment.Center;
+					stringFormat.LineAlignment = StringAlignment.Center;
+					textFont = ToolboxConstants.PaneItemSmallFont;
 				}
 				else
 				{
 					// Small mode places text right of the 2-pixel-offset icon, at x=22.
 					rectText = new RectangleF( 22, 3, rect.Width - 23, 14 );
-					at.Alignment = StringAlignment.Near;
-					psiFont = ToolboxConstants.PaneItemFont;
+					stringFormat.Alignment = StringAlignment.Near;
+					textFont = ToolboxConstants.PaneItemFont;
 				}
 
 				if ( !Enable )
@@ -430,15 +430,15 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					// this simulates a shadow
 					rectText.X = rectText.X + 1;
 					rectText.Y = rectText.Y + 1;
-					SolidBrush brush = new SolidBrush( ToolboxConstants.DisabledPaneItemFontShadowColor );
-					g.DrawString( DisplayName, psiFont, brush, rectText, at );
-					brush.Dispose();
+					SolidBrush shadowBrush = new SolidBrush( ToolboxConstants.DisabledPaneItemFontShadowColor );
+					g.DrawString( DisplayName, textFont, shadowBrush, rectText, stringFormat );
+					shadowBrush.Dispose();
 					// draw the gray text at correct position
 					rectText.X = rectText.X - 1;
 					rectText.Y = rectText.Y - 1;
-					SolidBrush brush1 = new SolidBrush( ToolboxConstants.DisabledPaneItemFontColor );
-					g.DrawString( DisplayName, psiFont, brush1, rectText, at );
-					brush1.Dispose();
+					SolidBrush disabledBrush = new SolidBrush( ToolboxConstants.DisabledPaneItemFontColor );
+					g.DrawString( DisplayName, textFont, disabledBrush, rectText, stringFormat );
+					disabledBrush.Dispose();
 				}
 				else
 				{
@@ -462,10 +462,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					{
 						brushText = new SolidBrush( ToolboxConstants.PaneItemFontColor );
 					}
-					g.DrawString( DisplayName, psiFont, brushText, rectText, at );
+					g.DrawString( DisplayName, textFont, brushText, rectText, stringFormat );
 					brushText.Dispose();
 				}
-				at.Dispose();
+				stringFormat.Dispose();
 			}
 			else
 			{
