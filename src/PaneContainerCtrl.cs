@@ -657,8 +657,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             int diff = 0;
             if (this._useIrregular)
             {
-                string leftName = ((IContentControlBase)left).Key;
-                string rightName = ((IContentControlBase)right).Key;
+                string leftName = left.Key;
+                string rightName = right.Key;
 
                 if (leftName == rightName)
                     return 0;
@@ -670,16 +670,16 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 {
                     return 1;
                 }
-                int leftValue = ((IContentControlBase)left).Index;
-                int rightValue = ((IContentControlBase)right).Index;
+                int leftValue = left.Index;
+                int rightValue = right.Index;
                 // The order is descending by Index, so a higher Index comes first. For example,
                 // Index 3 against 5 gives 2, which places 5 before 3.
                 diff = rightValue - leftValue;
             }
             else
             {
-                int leftValue = ((IContentControlBase)left).Index;
-                int rightValue = ((IContentControlBase)right).Index;
+                int leftValue = left.Index;
+                int rightValue = right.Index;
                 diff = rightValue - leftValue;
             }
 
