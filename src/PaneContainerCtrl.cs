@@ -111,9 +111,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             {
                 // Two pixels in width and one in height are left free for the black frame drawn in
                 // OnPaint.
-                Size newsize = new Size(this.ClientSize.Width - 2,
+                temp.Size = new Size(this.ClientSize.Width - 2,
                     (this.ClientSize.Height) - 1 - temp.Top);
-                temp.Size = newsize;
             }
             base.OnResize(e);
         }
