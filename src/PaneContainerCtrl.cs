@@ -78,21 +78,21 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             this._captionButton.Dock = DockStyle.Top;
             this._captionButton.Click += new EventHandler(OnCaptionButton_Click);
 
-            Control temp = this._contentControl as Control;
-            if (temp != null)
+            Control control = this._contentControl as Control;
+            if (control != null)
             {
                 // The container acts as the content control's site, so the content's service
                 // requests are answered by GetService below.
-                temp.Site = this;
-                temp.Top = PaneCtrl.PaneHeaderHeight;
-                temp.BackColor = ToolboxConstants.ToolboxBackColor;
-                temp.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left;
-                temp.Height = (this.ClientSize.Height) - 1 - temp.Top;
-                temp.Dock = DockStyle.Top;
-                temp.Parent = this;
-                temp.Visible = true;
+                control.Site = this;
+                control.Top = PaneCtrl.PaneHeaderHeight;
+                control.BackColor = ToolboxConstants.ToolboxBackColor;
+                control.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left;
+                control.Height = (this.ClientSize.Height) - 1 - control.Top;
+                control.Dock = DockStyle.Top;
+                control.Parent = this;
+                control.Visible = true;
                 // Reading Handle forces the window handle to be created before OnInit runs.
-                IntPtr handle = temp.Handle;
+                IntPtr handle = control.Handle;
             }
 
             // OnInit runs after the content is parented and sized, and before the caption is
@@ -106,13 +106,13 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         protected override void OnResize(EventArgs e)
         {
 
-            Control temp = this._contentControl as Control;
-            if (temp != null)
+            Control control = this._contentControl as Control;
+            if (control != null)
             {
                 // Two pixels in width and one in height are left free for the black frame drawn in
                 // OnPaint.
-                temp.Size = new Size(this.ClientSize.Width - 2,
-                    (this.ClientSize.Height) - 1 - temp.Top);
+                control.Size = new Size(this.ClientSize.Width - 2,
+                    (this.ClientSize.Height) - 1 - control.Top);
             }
             base.OnResize(e);
         }
