@@ -412,8 +412,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 		}
 		private PaneItemCtrl CreatePaneItemControl(PaneItem paneItem)
 		{
-			PaneItemCtrl newControl=null;
-			newControl=_paneControl.CreateItemControl(paneItem);
+			PaneItemCtrl newControl=_paneControl.CreateItemControl(paneItem);
 			if(newControl!=null)
 			{
 				newControl.BackColor=BackColor;
@@ -495,7 +494,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			_additionalScrollingEnabled=false;
 			_lessThanARow=false;
 			int itemHeight=(_bigIcons==true)?PaneCtrl.PaneBigItemHeight:PaneCtrl.PaneItemHeight;
-			int x,barwidth,cols,two,height,width;
+			int x,barwidth,cols,height,width;
 			Rectangle rect=ClientRectangle;
 			height=rect.Height - 1;
 			width= ClientRectangle.Width - 1;
@@ -525,8 +524,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			cols=result;
 			if(barwidth >= (PaneCtrl.PaneBigItemWidth*80/100))
 			{
-				two=cols + 1;
-				result=two;
+				result=cols + 1;
 			}
 			_itemControlsPerRow=result;
 		}
