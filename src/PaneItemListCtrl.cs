@@ -494,7 +494,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			_additionalScrollingEnabled=false;
 			_lessThanARow=false;
 			int itemHeight=(_bigIcons==true)?PaneCtrl.PaneBigItemHeight:PaneCtrl.PaneItemHeight;
-			int x,barwidth,cols,height,width;
+			int leftover,barwidth,cols,height,width;
 			Rectangle rect=ClientRectangle;
 			height=rect.Height - 1;
 			width= ClientRectangle.Width - 1;
@@ -507,10 +507,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			}
 			else
 			{
-				x=height - (result * itemHeight);
-				if(x>10 && _lessThanARow==false)
+				leftover=height - (result * itemHeight);
+				if(leftover>10 && _lessThanARow==false)
 				{
-					if(x<=TRESHOLDSCROLLINGENABLED)
+					if(leftover<=TRESHOLDSCROLLINGENABLED)
 						_additionalScrollingEnabled=true;
 					result++;
 				}
@@ -707,12 +707,12 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 		public string GetTooltip(Point point)
 		{
 			Point pPos= PointToClient(point);
-			PaneItemCtrl tooltip=GetChildAtPoint(pPos) as PaneItemCtrl;
-			if(tooltip==null)
+			PaneItemCtrl itemControl=GetChildAtPoint(pPos) as PaneItemCtrl;
+			if(itemControl==null)
 				return string.Empty;
-			if(tooltip.Visible==false)
+			if(itemControl.Visible==false)
 				return string.Empty;
-			return tooltip.HelpText;
+			return itemControl.HelpText;
 		}
 		public void EnsureVisibilityOfItem(int indexOfItem)
 		{
