@@ -68,10 +68,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
             get {
                 // Resources are looked up by the concrete runtime type, so a subclass reads from
                 // its own resource file.
-                System.Resources.ResourceManager utahResourceManager = new System.Resources.ResourceManager(this.GetType());
+                System.Resources.ResourceManager resourceManager = new System.Resources.ResourceManager(this.GetType());
                 string noItemsResource = string.Empty;
-                if (utahResourceManager != null)
-                    noItemsResource = utahResourceManager.GetString("InfoNoItems");
+                if (resourceManager != null)
+                    noItemsResource = resourceManager.GetString("InfoNoItems");
                 // A missing or empty resource falls back to the built-in English text.
                 if (noItemsResource == null || noItemsResource == string.Empty)
                     noItemsResource = "No controls added yet.\n\nUse the context menu or the toolbar to add/remove controls."; 
