@@ -197,8 +197,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         public sealed override bool HandleUpdateUICommand(object sender, CommandArgs commandArgs)
         {
             if (!Visible) return false; // event already handled
-            IMenuItemResource menuItemX = sender as IMenuItemResource;
-            if (menuItemX == null) return false;
+            IMenuItemResource menuItem = sender as IMenuItemResource;
+            if (menuItem == null) return false;
             bool isHandled = false;
 
             switch (commandArgs.CommandID)
@@ -209,43 +209,43 @@ namespace Siemens.Welrator.Hmi.Utah.Library
                 case "Edit.Cut.UpdateCommandUI":
                 case "Edit.Paste.UpdateCommandUI":
                 case "Edit.Delete.UpdateCommandUI":
-                    menuItemX.Enabled = false;
+                    menuItem.Enabled = false;
                     isHandled = true;
                     break;
                 case "LibCMD.ConfigToolbox.UpdateCommandUI":
-                    menuItemX.Enabled = true;
-                    menuItemX.Visible = true;
+                    menuItem.Enabled = true;
+                    menuItem.Visible = true;
                     isHandled = true;
                     break;
                 case "LibCMD.PreconfigurationRemoveAll.UpdateCommandUI":
-                    menuItemX.Visible = true;
+                    menuItem.Visible = true;
                     // Removing all is possible only when the pane has items.
                     if (this.Pane.ItemCount > 0)
-                        menuItemX.Enabled = true;
+                        menuItem.Enabled = true;
                     else
-                        menuItemX.Enabled = false;
+                        menuItem.Enabled = false;
                     isHandled = true;
                     break;
                 case "LibCMD.ToolboxDataItemDelete.UpdateCommandUI":
-                    menuItemX.Visible = true;
+                    menuItem.Visible = true;
                     if (this.Pane.ActiveItem != null)
-                        menuItemX.Enabled = true;
-                    else menuItemX.Enabled = false;
+                        menuItem.Enabled = true;
+                    else menuItem.Enabled = false;
                     isHandled = true;
                     break;
                 // Editing and resetting a preconfiguration do not apply to user controls, so these
                 // entries are hidden.
                 case "LibCMD.PreconfigurationEdit.UpdateCommandUI":
                 case "LibCMD.PreconfigurationReset.UpdateCommandUI":
-                    menuItemX.Visible = false;
+                    menuItem.Visible = false;
                     isHandled = true;
                     break;
                 case "LibCMD.ToggleText.UpdateCommandUI":
-                    UpdateUI_ShowText(menuItemX);
+                    UpdateUI_ShowText(menuItem);
                     isHandled = true;
                     break;
                 case "LibCMD.ToggleBigIcons.UpdateCommandUI":
-                    UpdateUI_BigIcons(menuItemX);
+                    UpdateUI_BigIcons(menuItem);
                     isHandled = true;
                     break;
                 default:
