@@ -1148,8 +1148,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					}
 					catch(Exception e)
 					{
-						string castOrgInstance = CurrentToolboxUser.GetType().Name;
-                        LibraryConstants.LogMessageError("Exception while calling IToolboxUserDynamic.SetToolboxItemsState to " + castOrgInstance, this, e);
+						string instanceTypeName = CurrentToolboxUser.GetType().Name;
+                        LibraryConstants.LogMessageError("Exception while calling IToolboxUserDynamic.SetToolboxItemsState to " + instanceTypeName, this, e);
 					}
 				}  //if: toolboxItems.Count
 
@@ -1207,8 +1207,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 							}
 							catch(Exception e)
 							{
-								string castOrgInstance = snapInSink.GetType().Name;
-								LibraryConstants.LogMessageError("Exception while calling IToolboxUserDynamic.SetToolboxItemsState to " + castOrgInstance, this, e);
+								string instanceTypeName = snapInSink.GetType().Name;
+								LibraryConstants.LogMessageError("Exception while calling IToolboxUserDynamic.SetToolboxItemsState to " + instanceTypeName, this, e);
 								
 							}
 						}
@@ -1340,7 +1340,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
 		private bool CheckOpenLibraries() 
 		{
-			bool bSuccess = false;
+			bool bCancel = false;
 
 			LibraryPane projLibPane = LibraryService.GetProjectLibraryPane();
 
@@ -1376,13 +1376,13 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					}
 					else
 					{
-						bSuccess = true;
+						bCancel = true;
 					}
 				}
 				saveDlg.Dispose();
 			}
 
-			return bSuccess;
+			return bCancel;
 		}
 
 		public void OnConfigureToolbox()
