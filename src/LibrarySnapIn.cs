@@ -687,7 +687,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
 			if (toolboxContainer != null)
 			{
-				IPaneContainerManager paneManager = toolboxContainer.ToolboxCtrl as IPaneContainerManager;
+				IPaneContainerManager paneManager = toolboxContainer.ToolboxCtrl;
 				// The menu entry is shown only while the library frame holds at least one pane
 				// container. Otherwise it is hidden, disabled and unchecked.
 				if (paneManager != null && paneManager.NumberOfPaneContainer > 0)
@@ -1049,8 +1049,8 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 				return;
 			}
 
-			IPaneContainerManager sourcePaneManager = sourceToolboxContainer.ToolboxCtrl as IPaneContainerManager;
-			IPaneContainerManager targetPaneManager = targetToolboxContainer.ToolboxCtrl as IPaneContainerManager;
+			IPaneContainerManager sourcePaneManager = sourceToolboxContainer.ToolboxCtrl;
+			IPaneContainerManager targetPaneManager = targetToolboxContainer.ToolboxCtrl;
 
 			if ((null == sourcePaneManager) || (null == targetPaneManager))
 			{
