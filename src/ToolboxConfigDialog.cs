@@ -447,27 +447,27 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			foreach ( string key in subKeys )
 			{
 				// If there is a Control key exists that means it is an ActiveX control
-				Microsoft.Win32.RegistryKey key1 = cLSIDKey.OpenSubKey( key + @"\Control" );
-				if ( key1 != null )
+				Microsoft.Win32.RegistryKey controlKey = cLSIDKey.OpenSubKey( key + @"\Control" );
+				if ( controlKey != null )
 				{
-					Microsoft.Win32.RegistryKey key2 = cLSIDKey.OpenSubKey( key + @"\InprocServer32" );
-					if ( key2 != null )
+					Microsoft.Win32.RegistryKey keyInProcServer32 = cLSIDKey.OpenSubKey( key + @"\InprocServer32" );
+					if ( keyInProcServer32 != null )
 					{
 						// We have found an activeX control
 						// Get the controls name
 						string dispName = string.Empty;
-						string ocxKey = key2.GetValue( null ) as string;
+						string ocxKey = keyInProcServer32.GetValue( null ) as string;
 						string progID = string.Empty;
 						string iconPath = string.Empty;
 						int resourceID = -1;
 						string version = "Unknown";
 						string libName = string.Empty;
 
-						Microsoft.Win32.RegistryKey key3 = cLSIDKey.OpenSubKey( key );
-						if ( key3 != null )
+						Microsoft.Win32.RegistryKey classKey = cLSIDKey.OpenSubKey( key );
+						if ( classKey != null )
 						{
-							dispName = key3.GetValue( null ) as string;
-							key3.Close();
+							dispName = classKey.GetValue( null ) as string;
+							classKey.Close();
 						}
 
 						Microsoft.Win32.RegistryKey progIDKey = cLSIDKey.OpenSubKey( key + @"\ProgID" );
@@ -580,9 +580,9 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 							_hashtableItems.Add( s, item );
 						}
 
-						key2.Close();
+						keyInProcServer32.Close();
 					}
-					key1.Close();
+					controlKey.Close();
 				}
 			}
 
@@ -648,10 +648,10 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 
 					string dispName = key1.GetValue( null ) as string;
 
-					Microsoft.Win32.RegistryKey key2 = cLSIDKey.OpenSubKey( key + @"\ProgID" );
-					if ( key2 != null )
+					Microsoft.Win32.RegistryKey progIDKey = cLSIDKey.OpenSubKey( key + @"\ProgID" );
+					if ( progIDKey != null )
 					{
-						string progID = key2.GetValue( null ) as string;
+						string progID = progIDKey.GetValue( null ) as string;
 
 						Microsoft.Win32.RegistryKey keyInProcServer32 = cLSIDKey.OpenSubKey( key + @"\InprocServer32" );
 						if ( keyInProcServer32 == null )
@@ -871,7 +871,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 			{
 				// Fail safety first. For some reason it happend that the guid that initialized with
 				// the PC never matched the full length of a guid - an empty string was generated.
-				string sTrue = new System.Guid("{00000000-0000-0000-0000-000000000000}").ToString();
+				string sEmptyGuid = new System.Guid("{00000000-0000-0000-0000-000000000000}").ToString();
 				AxItem item = null;
 
 				// BlackListUse is treated as bit flags, and each list is applied only when its own
@@ -881,7 +881,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					foreach ( object ob in _hashtableUndesiredItems.Keys )
 					{
 						guid = (string) ob;
-						if ( guid != null && guid != sTrue )
+						if ( guid != null && guid != sEmptyGuid )
 						{
 							item = _hashtableItems[guid] as AxItem;
 							if ( item != null )
@@ -896,7 +896,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 					foreach ( object ob in _hashtableUnusuableItems.Keys )
 					{
 						guid = (string) ob;
-						if ( guid != null && guid != sTrue )
+						if ( guid != null && guid != sEmptyGuid )
 						{
 							item = _hashtableItems[guid] as AxItem;
 							if ( item != null )
