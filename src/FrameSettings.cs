@@ -190,8 +190,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         public FrameSetting GetSetting(string name)
         {
             // Returns null for an unknown name.
-            FrameSetting frameSetting = _hashTableFrames[name] as FrameSetting;
-            return frameSetting;
+            return _hashTableFrames[name] as FrameSetting;
         }
         #endregion
 

@@ -692,9 +692,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
         /// <param name="path"></param>
         internal void SaveToDisk(string path)
         {
-            XmlDocument settingsDoc = null;
-
-            settingsDoc = new XmlDocument();
+            XmlDocument settingsDoc = new XmlDocument();
 
             try
             {
