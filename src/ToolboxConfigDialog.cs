@@ -184,9 +184,7 @@ namespace Siemens.Welrator.Hmi.Utah.Library
 		{
 			if ( _hashtableAddedItems != null && _hashtableAddedItems.ContainsKey( keyOCXFileName ) )
 			{
-				ArrayList list = null;
-				
-				list = _hashtableAddedItems[keyOCXFileName] as ArrayList;
+				ArrayList list = _hashtableAddedItems[keyOCXFileName] as ArrayList;
 				Guid[] guids = null;
 
 				if ( list != null )
