@@ -49,7 +49,6 @@ namespace Siemens.Welrator.Hmi.Utah
         {
             System.Reflection.AssemblyProductAttribute product =
                 (System.Reflection.AssemblyProductAttribute)WinCCConfiguration.GetAssemblyAttribute(System.Reflection.Assembly.GetExecutingAssembly(), typeof(System.Reflection.AssemblyProductAttribute));
-            winCCFlexibleCurrentVersion = null;
             winCCFlexibleCurrentVersion = product.Product;
         }
 
